@@ -1,0 +1,5 @@
+public enum BoardInputModeEnum
+{
+    ListenToDirection,
+    ListenToTarget
+}

@@ -1,0 +1,6 @@
+public enum BounceBackTypeEnum
+{
+    None,
+    BounceBackAndGetDestroyed,
+    BounceBackAndWait
+}

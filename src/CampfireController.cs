@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class CampfireController : MonoBehaviour 
+{   
+    public GameObject Effects;
+
+    private void OnEnable()
+    {
+        if(UserDataManager.UserPreferences.AreEnvironementEffectsEnabled)
+        {
+            var go1 = GameObject.FindGameObjectWithTag(ScriptableObjectsManager.Settings.GlobalControllersTag);
+            var soundManager = go1.SafeGetComponent<SoundManager>(true);
+            if(null != soundManager)
+            {
+                soundManager.PlayCampfireSound();
+            }
+        }
+    }
+
+    private void Start()
+    {
+        int parentSortingOrder = GetComponent<SpriteRenderer>().sortingOrder;
+
+        ParticleSystem[] childParticles = GetComponentsInChildren<ParticleSystem>();
+        foreach(ParticleSystem p in childParticles)
+        {
+            var renderer = p.GetComponent<Renderer>();
+            renderer.sortingOrder += parentSortingOrder;
+        }
+    }
+
+    private void Update()
+    {
+        Effects.SetActive(UserDataManager.UserPreferences.AreEnvironementEffectsEnabled);
+    }
+}

@@ -1,0 +1,1 @@
+public delegate void DepopEventHandler(object sender, DepopEventArgs e);

@@ -1,0 +1,7 @@
+public enum DirectionComparisonEnum
+{
+    Same,
+    Reverse,
+    ClockWise,
+    CounterClockWise
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum EmitterBaseStateEnum
+{
+    PreparingToEmit,
+    WillEmit,
+    IsEmitting,
+    WaitingForDepop,
+    EmittedIsDepopping,
+    EmittedIsSelfDepopping,
+    Stopped
+}

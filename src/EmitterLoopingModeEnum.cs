@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum EmitterLoopingModeEnum
+{
+    StopAfterEmission,
+    LoopAfterEmission,
+    StopAfterAnyDepop,
+    LoopAfterAnyDepop,
+    LoopAfterEmittedSelfDepopOnly
+}

@@ -1,0 +1,12 @@
+public enum EntityTypeEnum
+{
+    Water,
+    Ground,
+    Decoration,
+    Swimmer,
+    Object,
+    Corner,
+    Line,
+    Hero,
+    Portal
+}

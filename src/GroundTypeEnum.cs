@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum GroundTypeEnum
+{
+    Unknown,
+    RaisedGround,
+    WildWater,
+    WaterFloor
+}

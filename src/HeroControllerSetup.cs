@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Hero controller setup.
+/// </summary>
+public class HeroControllerSetup : CharacterBaseControllerSetup {
+}

@@ -1,0 +1,5 @@
+public enum HeroSpecificMolusActivationModeEnum
+{
+    None,
+    ThrowOnTargets
+}

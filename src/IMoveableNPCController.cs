@@ -1,0 +1,4 @@
+public interface IMoveableNPCController : IMoveableAIController
+{
+    bool IsThreateningCharacter { get; }
+}

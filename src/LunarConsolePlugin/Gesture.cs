@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace LunarConsolePlugin
+{
+    public enum Gesture
+    {
+        None,
+        SwipeDown
+    }
+}

@@ -1,0 +1,4 @@
+namespace LunarConsolePluginInternal
+{
+    internal delegate bool CActionFilter(CAction action);
+}

@@ -1,0 +1,6 @@
+using System.Reflection;
+
+namespace LunarConsolePluginInternal
+{
+    public delegate bool ListMethodsFilter(MethodInfo method);
+}

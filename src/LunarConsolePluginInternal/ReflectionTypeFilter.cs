@@ -1,0 +1,7 @@
+using System;
+using System.Reflection.Emit;
+
+namespace LunarConsolePluginInternal
+{
+    public delegate bool ReflectionTypeFilter(Type type);
+}

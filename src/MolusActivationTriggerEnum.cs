@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum MolusActivationTriggerEnum
+{
+    OnEncounterAnyCharacter,
+    OnEncounterHeroOnly,
+    ByPlayerManualActivation
+}

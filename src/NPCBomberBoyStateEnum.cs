@@ -1,0 +1,8 @@
+public enum NPCBomberBoyStateEnum
+{
+    PreparingToJump,
+    WillJump,
+    WillBomb,
+    WillSwimBack,
+    GettingOut
+}

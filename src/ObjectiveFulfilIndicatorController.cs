@@ -1,0 +1,33 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ObjectiveFulfilIndicatorController : MonoBehaviour
+{
+    public Sprite FulfilSprite;
+    public Sprite NotFulfiledSprite;
+    public Sprite WontFulfilSprite;
+
+    public void Setup(ObjectiveResultEnum hasFulfil)
+    {
+        Image image = gameObject.SafeGetComponent<Image>();
+        image.sprite = hasFulfil == ObjectiveResultEnum.Fulfil ? FulfilSprite : NotFulfiledSprite;
+        image.enabled = hasFulfil != ObjectiveResultEnum.None;
+    }
+
+    public System.Collections.IEnumerator DoBlinkAnimation(bool isPositive)
+    {
+        Image image = gameObject.SafeGetComponent<Image>();
+        for (int i = 0; i < 6; i++)
+        {
+            if (i % 2 == 1)
+            {
+                image.sprite = NotFulfiledSprite;
+            }
+            else
+            {
+                image.sprite = isPositive ? FulfilSprite : WontFulfilSprite;
+            }
+            yield return new WaitForSeconds(0.1f);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+public enum ObjectiveResultEnum
+{
+    None = -1,
+    NotFulfil,
+    Fulfil
+}

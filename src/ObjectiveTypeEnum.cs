@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ObjectiveTypeEnum
+{
+    PickUp,
+    Use,
+    DontUse
+}

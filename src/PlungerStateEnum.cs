@@ -1,0 +1,7 @@
+public enum PlungerStateEnum
+{
+    PreparingToPlung,
+    WillPlung,
+    Swimming,
+    GettingOut
+}

@@ -1,0 +1,7 @@
+public enum PoolLayerEnum
+{
+    Water,
+    Level,
+    Pool,
+    PickedUpObjects
+}

@@ -1,0 +1,7 @@
+public enum PoolObjectCollisionTypeEnum
+{
+    Forbidden,
+    Pickup,
+    Apply,
+    Ignore
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum PoolObjectDepopTypeEnum
+{
+    EncounterNPC,
+    EncounterHero,
+    Dump,
+    SelfRequest
+}

@@ -1,0 +1,6 @@
+public enum PoolObjectUsageForObjectiveCheckEnum
+{
+    PickUp,
+    NotUsed,
+    Used
+}

@@ -1,0 +1,6 @@
+public enum ResultEnum
+{
+    None,
+    Win,
+    Lost
+}

@@ -1,0 +1,5 @@
+public enum SaveGameContainer
+{
+    File,
+    PlayerPrefs
+}

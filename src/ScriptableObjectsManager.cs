@@ -1,0 +1,10 @@
+public static class ScriptableObjectsManager
+{
+    public static SettingsSO Settings;
+
+    public static PrefabLibrarySO PrefabLibrary;
+
+    public static EffectsSO Effects;
+
+    public static BadgesSO Badges;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[RequireComponent(typeof(ParticleSystem))]
+public class SelfDestroyParticleSystem : MonoBehaviour {
+
+	// Use this for initialization
+	private void Start () {
+		Destroy(gameObject, GetComponent<ParticleSystem>().main.duration + 1.0f);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum StoreWithAchievementEnum
+{
+    AppStore,
+    GooglePlay,
+    Steam
+}

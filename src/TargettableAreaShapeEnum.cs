@@ -1,0 +1,8 @@
+public enum TargettableAreaShapeEnum
+{
+    Circle,
+    Square,
+    Cross,
+    DirectionLine,
+    SideLine
+}

@@ -1,0 +1,4 @@
+namespace TiledSharp
+{
+    public enum DrawOrderType { UnknownOrder = -1, TopDown, IndexOrder }
+}

@@ -1,0 +1,9 @@
+using System.IO.Compression;
+
+namespace TiledSharp
+{
+    public interface ITmxElement
+    {
+        string Name { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace TiledSharp
+{
+    public enum OrientationType { Unknown, Orthogonal, Isometric, Staggered, Hexagonal }
+}

@@ -1,0 +1,4 @@
+namespace TiledSharp
+{
+    public enum RenderOrderType { RightDown, RightUp, LeftDown, LeftUp }
+}

@@ -1,0 +1,6 @@
+using System.Xml.Linq;
+
+namespace TiledSharp
+{
+    public enum StaggerAxisType { X, Y }
+}

@@ -1,0 +1,4 @@
+namespace TiledSharp
+{
+    public enum StaggerIndexType { Odd, Even }
+}

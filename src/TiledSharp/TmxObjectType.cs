@@ -1,0 +1,4 @@
+namespace TiledSharp
+{
+    public enum TmxObjectType { Basic, Tile, Ellipse, Polygon, Polyline }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class Vector2ExtensionMethods
+{
+    public static Vector3 ToVector3(this Vector2 v)
+    {
+        return new Vector3(v.x, v.y, 0);
+    }
+}
