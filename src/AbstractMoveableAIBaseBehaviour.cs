@@ -115,7 +115,7 @@ public abstract class AbstractMoveableAIBaseBehaviour : AbstractMoveableBaseBeha
                 {
                     DirectionEnum cornerDirection = GameDataHelper.GetCornerDirectionConsideringFlip(poolItemsOnTiles[0]);
                     DirectionComparisonEnum directionComparison = GameDataHelper.CompareDirection(cornerDirection, forseenDirection);
-                    if (directionComparison == DirectionComparisonEnum.Identical)
+                    if (directionComparison == DirectionComparisonEnum.Same)
                     {
                         forseenDirection = GameDataHelper.TransformDirection(forseenDirection, DirectionComparisonEnum.ClockWise);
                     }

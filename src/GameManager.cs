@@ -195,7 +195,7 @@ public class GameManager : MonoBehaviour
                         TiledItem water = pool.Water[x, y];
                         if (water != null)
                         {
-                            WaterControllers[pool.Id][x, y] = _gameView.SetupControlledItem<WaterController>(water);
+                            WaterControllers[pool.Id][x, y] = _gameView.SetupControlledItem<WaterController, TiledItem>(water);
                         }
                     }
                 }
@@ -211,7 +211,7 @@ public class GameManager : MonoBehaviour
                         switch (item.Entity.EntityType)
                         {
                             case EntityTypeEnum.Object:
-                                FloatingObjectControllers[pool.Id].Add(_gameView.SetupControlledItem<PoolObjectController>(item as PoolObject));
+                                FloatingObjectControllers[pool.Id].Add(_gameView.SetupControlledItem<PoolObjectController, PoolObject>(item as PoolObject));
                                 break;
                             default:
                                 _gameView.SetupUncontrolledItem(item, PoolLayerEnum.Pool);
@@ -225,7 +225,7 @@ public class GameManager : MonoBehaviour
                 {
                     foreach (Character character in pool.Characters)
                     {
-                        NPCControllers[pool.Id].Add(_gameView.SetupControlledItem<NPCController>(character));
+                        NPCControllers[pool.Id].Add(_gameView.SetupControlledItem<NPCController, Character>(character));
                     }
                 }
 
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
             {
                 foreach (Portal portal in Level.Portals)
                 {
-                    PortalControllers.Add(_gameView.SetupControlledItem<PortalController>(portal));
+                    PortalControllers.Add(_gameView.SetupControlledItem<PortalController, Portal>(portal));
                 }
             }
             
@@ -275,7 +275,7 @@ public class GameManager : MonoBehaviour
 
             if (Level.Hero != null)
             {
-                HeroController = _gameView.SetupControlledItem<HeroController>(Level.Hero);
+                HeroController = _gameView.SetupControlledItem<HeroController, Character>(Level.Hero);
                 HeroController.PopBehaviour.Init();
             }
 
@@ -323,7 +323,7 @@ public class GameManager : MonoBehaviour
 
     public IEnumerator DoStartPlayerTurn()
     {
-        Coroutine<bool> skipPlayerTurn = StartCoroutine<bool>(DoSkipPlayerTurnIfCannotMove());
+        Coroutine<bool> skipPlayerTurn = this.StartCoroutine<bool>(DoSkipPlayerTurnIfCannotMove());
         yield return skipPlayerTurn.coroutine;
 
         if (!skipPlayerTurn.Value)
@@ -405,14 +405,14 @@ public class GameManager : MonoBehaviour
         UpdateLevelResult();
 
         Vector3 pos = GameDataHelper.GetPositionFromTiledItem(HeroController.Item);
-        StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, zoomLevel: 0.2f, cameraZPosition: 0.85f, zoomSpeedModifier: 6.0f));
+        StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, posLerpPercent: 0.2f, zoomPercent: 0.85f, duration: 6.0f));
         StartCoroutine(_gamePage.ManageWin());
         yield return null;
     }
     private IEnumerator DoLose()
     {
         Vector3 pos = GameDataHelper.GetPositionFromTiledItem(HeroController.Item);
-        StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, zoomLevel: 0.2f, cameraZPosition: 0.85f, zoomSpeedModifier: 6.0f));
+        StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, posLerpPercent: 0.2f, zoomPercent: 0.85f, duration: 6.0f));
         StartCoroutine(_gamePage.ManageLost());
         yield return null;
     }
@@ -508,7 +508,7 @@ public class GameManager : MonoBehaviour
 
                         if (npcsOnTile.Count > 0)
                         {
-                            if (floatingObject.HasMolusBehaviour && floatingObject.MolusBehaviour.ActivationTrigger == MolusActivationTriggerEnum.ByPreyEncounter)
+                            if (floatingObject.HasMolusBehaviour && floatingObject.MolusBehaviour.ActivationTrigger == MolusActivationTriggerEnum.OnEncounterAnyCharacter)
                             {
                                 StartCoroutine(DoWaitDepopPoolObject(floatingObject, PoolObjectDepopTypeEnum.EncounterNPC));
 
@@ -687,7 +687,7 @@ public class GameManager : MonoBehaviour
 
             yield return StartCoroutine(DoWaitHeroActivateMolus(molus, false));
 
-            Coroutine<bool> skipPlayerTurn = StartCoroutine<bool>(DoSkipPlayerTurnIfCannotMove());
+            Coroutine<bool> skipPlayerTurn = this.StartCoroutine<bool>(DoSkipPlayerTurnIfCannotMove());
             yield return skipPlayerTurn.coroutine;
 
             if (!skipPlayerTurn.Value)
@@ -1047,7 +1047,7 @@ public class GameManager : MonoBehaviour
                     DirectionEnum backwardDirection2 = GetForseenOrDefaultDirection(backwardGroup[1]);
                     DirectionComparisonEnum betweenComparison = GameDataHelper.CompareDirection(backwardDirection1, backwardDirection2);
                     DirectionComparisonEnum leadingComparison = GameDataHelper.CompareDirection(backwardDirection1, leadingDirection);
-                    if (betweenComparison == DirectionComparisonEnum.None)
+                    if (betweenComparison == DirectionComparisonEnum.Same)
                     {
                         MoveSide(backwardGroup[IsHorizontalLeadingDirection(leadingDirection) ? 0 : 1], true);
                         MoveSide(backwardGroup[IsHorizontalLeadingDirection(leadingDirection) ? 1 : 0], false);
@@ -1295,7 +1295,7 @@ public class GameManager : MonoBehaviour
                 forbiddenLineTiles.RemoveAll(t => occupiedTiles.Contains(t));
                 bool existsAlternative = false;
                 bool canMoveInNextDirection = true;
-                TileCoordinates nextCoordinates = HeroController.MoveBehaviour.GetForseenCoordinatesWhenMovingInDirection(currentMove, direction, out existsAlternative, useSecondaryCoords: false);
+                TileCoordinates nextCoordinates = HeroController.MoveBehaviour.GetForseenCoordinatesWhenMovingInDirection(currentMove, direction, out existsAlternative, forceAlternative: false);
                 List<TileCoordinates> nextTiles = HeroController.GetOccupiedTilesAtCoordAndDirection(nextCoordinates, direction);
                 while (true)
                 {
@@ -1325,7 +1325,7 @@ public class GameManager : MonoBehaviour
                     if (!canMoveInNextDirection && existsAlternative)
                     {
                         canMoveInNextDirection = true;
-                        nextCoordinates = HeroController.MoveBehaviour.GetForseenCoordinatesWhenMovingInDirection(currentMove, direction, out existsAlternative, useSecondaryCoords: true);
+                        nextCoordinates = HeroController.MoveBehaviour.GetForseenCoordinatesWhenMovingInDirection(currentMove, direction, out existsAlternative, forceAlternative: true);
                         nextTiles = HeroController.GetOccupiedTilesAtCoordAndDirection(nextCoordinates, direction);
                     }
                     else
@@ -1415,7 +1415,7 @@ public class GameManager : MonoBehaviour
                         if (firstPortalController != null)
                         {
                             Vector3 pos = GameDataHelper.GetPositionFromTileCoordinates(firstPortalController.GetWaterTile());
-                            StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, zoomLevel: 0.3f, cameraZPosition: 0.95f, zoomSpeedModifier: 2.0f));
+                            StartCoroutine(_gameView.DoWaitZoomCameraTo(pos, posLerpPercent: 0.3f, zoomPercent: 0.95f, duration: 2.0f));
                             _isHeroOnPortal = true;
                         }
                     }
@@ -1479,14 +1479,14 @@ public class GameManager : MonoBehaviour
                 _gamePage.StartHighlightEffectiveMolusOnHero();
 
                 SelectMolusTargetTile(_heroController.CurrentCoordinates);
-                Coroutine<bool> hasApply = StartCoroutine<bool>(DoWaitHeroActivateAndApplyMolusOnTargets(molus));
+                Coroutine<bool> hasApply = this.StartCoroutine<bool>(DoWaitHeroActivateAndApplyMolusOnTargets(molus));
                 yield return hasApply.coroutine;
                 hasReallyUsedMolus = hasApply.Value;
 
                 _gamePage.StopHighlightEffectiveMolusOnHero();
                 _gamePage.HideEffectiveMolusOnHero(true);
                 break;
-            case HeroSpecificMolusActivationModeEnum.StickToHero:
+            case HeroSpecificMolusActivationModeEnum.None:
             default:
                 yield return StartCoroutine(HeroController.DoWaitReceiveMolus(molus.MolusBehaviour, heroIsMoving));
                 hasReallyUsedMolus = true;
@@ -2053,7 +2053,7 @@ public class GameManager : MonoBehaviour
 
         foreach (TileCoordinates t in areaToCheck)
         {
-            result = CurrentPoolFloatingObjects.Exists(e => (e.HasMolusBehaviour == false || e.MolusBehaviour.ActivationTrigger != MolusActivationTriggerEnum.ByPreyEncounter) && e.GetCurrentOccupiedTiles().Contains(t));
+            result = CurrentPoolFloatingObjects.Exists(e => (e.HasMolusBehaviour == false || e.MolusBehaviour.ActivationTrigger != MolusActivationTriggerEnum.OnEncounterAnyCharacter) && e.GetCurrentOccupiedTiles().Contains(t));
 
             if (result)
             {

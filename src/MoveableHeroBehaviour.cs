@@ -60,7 +60,7 @@ public class MoveableHeroBehaviour : AbstractMoveableBaseBehaviour
         Tween moveTween = MoveableController.GlobalTransform.DOLocalMove(dest, MoveDuration).SetEase(Ease.InOutExpo);
 
         DirectionComparisonEnum directionComparison = GameDataHelper.CompareDirection(MoveableController.ForseenDirection, MoveableController.Item.Direction);
-        if (directionComparison != DirectionComparisonEnum.Identical)
+        if (directionComparison != DirectionComparisonEnum.Same)
         {
             float duration = Rotate90Duration;
             if (directionComparison == DirectionComparisonEnum.Reverse)

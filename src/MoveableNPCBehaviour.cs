@@ -65,7 +65,7 @@ public class MoveableNPCBehaviour : AbstractMoveableAIBaseBehaviour
         {
             if (this.MoveableController.ForseenCoordinates != null)
             {
-                if (this.MoveableController.ForseenBounceBackFromFrontalCrash == ContactBounceBackEnum.None)
+                if (this.MoveableController.ForseenBounceBackFromFrontalCrash == BounceBackTypeEnum.None)
                 {
                     yield return StartCoroutine(DoWaitAnimationMoveToForseen(gameView));
                     this.MoveableController.Item.Coordinates = this.MoveableController.ForseenCoordinates;

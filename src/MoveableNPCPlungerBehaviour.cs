@@ -105,7 +105,7 @@ public class MoveableNPCPlungerBehaviour : MoveableNPCBehaviour {
 
                     DirectionComparisonEnum directionComparison = GameDataHelper.CompareDirection(MoveableController.ForseenDirection, MoveableController.Item.Direction);
 
-                    if (directionComparison != DirectionComparisonEnum.Identical) {
+                    if (directionComparison != DirectionComparisonEnum.Same) {
                         throw new Exception("LEVEL DESIGN RULE VIOLATION : A Plunger must never Attempt New Direction on Obstacles while plunging (= first 5 moves). Incriminated : " + gameObject.name);
                     }
 
@@ -160,7 +160,7 @@ public class MoveableNPCPlungerBehaviour : MoveableNPCBehaviour {
                 {
                     DirectionComparisonEnum directionComparison = GameDataHelper.CompareDirection(MoveableController.ForseenDirection, MoveableController.Item.Direction);
 
-                    if (directionComparison != DirectionComparisonEnum.Identical) {
+                    if (directionComparison != DirectionComparisonEnum.Same) {
                         float duration = Rotate90Duration;
                         if (directionComparison == DirectionComparisonEnum.Reverse) {
                             duration = Rotate180Duration;

@@ -19,7 +19,7 @@ public class MoveablePoolObjectBehaviour : AbstractMoveableAIBaseBehaviour {
     public override IEnumerator DoWaitMove(GameView gameView) {
         if (MoveableController.WillCompleteMove) {
             if (MoveableController.ForseenCoordinates != null) {
-                if (MoveableController.ForseenBounceBackFromFrontalCrash == DirectionEnum.None) {
+                if (MoveableController.ForseenBounceBackFromFrontalCrash == BounceBackTypeEnum.None) {
                     yield return StartCoroutine(DoWaitAnimationMoveToForseen(gameView));
 
                     MoveableController.Item.Coordinates = MoveableController.ForseenCoordinates;
@@ -74,7 +74,7 @@ public class MoveablePoolObjectBehaviour : AbstractMoveableAIBaseBehaviour {
 
         DirectionComparisonEnum directionComparison = GameDataHelper.CompareDirection(MoveableController.ForseenDirection, MoveableController.Item.Direction);
 
-        if (directionComparison != DirectionComparisonEnum.Identical) {
+        if (directionComparison != DirectionComparisonEnum.Same) {
             // Pool Objects tile do not change of direction but have directional sprites (e.g the wrenchs) : they must be able to be rendered correctly even if their tile data have not been updated
             // CAREFUL : Any change here should be carefully tested against MoveableNPCPlungerBehaviour (same code duplicated)
 

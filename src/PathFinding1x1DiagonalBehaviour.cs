@@ -19,7 +19,7 @@ public class PathFinding1x1DiagonalBehaviour : PathFindingBaseBehaviour {
             TileCoordinates defaultTransformation = new TileCoordinates(0, 0);
 
             defaultTransformation = GameDataHelper.TransformCoordinates(defaultTransformation, nextDirection); // One more time since base behaviour did not pass nextDirection but currentDirection
-            defaultTransformation = GameDataHelper.TransformCoordinates(defaultTransformation, GameDataHelper.TransformDirection(nextDirection, IsClockwise ? DirectionComparisonEnum.TurnRight : DirectionComparisonEnum.TurnLeft));
+            defaultTransformation = GameDataHelper.TransformCoordinates(defaultTransformation, GameDataHelper.TransformDirection(nextDirection, IsClockwise ? DirectionComparisonEnum.ClockWise : DirectionComparisonEnum.CounterClockWise));
 
             return defaultTransformation;
         }

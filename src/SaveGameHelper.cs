@@ -41,7 +41,7 @@ public static class SaveGameHelper
                     throw new Exception("container unknown");
                 }
             }
-            else if (format == SaveGameFormat.Json)
+            else if (format == SaveGameFormat.JSON)
             {
                 var dataAsJson = JsonUtility.ToJson(objectToSave);
 
@@ -93,7 +93,7 @@ public static class SaveGameHelper
                         return (T)bf.Deserialize(file);
                     }
                 }
-                else if (format == SaveGameFormat.Json)
+                else if (format == SaveGameFormat.JSON)
                 {
                     var dataAsJson = File.ReadAllText(path, Encoding.UTF8);
                     return JsonUtility.FromJson<T>(dataAsJson);
@@ -117,7 +117,7 @@ public static class SaveGameHelper
                         return (T)bf.Deserialize(stream);
                     }                    
                 }
-                else if (format == SaveGameFormat.Json)
+                else if (format == SaveGameFormat.JSON)
                 {
                     var dataAsJson = saveAsString;
                     return JsonUtility.FromJson<T>(dataAsJson);
