@@ -6,14 +6,13 @@ namespace UnityEngine
 {
     public struct Bounds
     {
-        public Vector3 center, size;
-        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 size;
     }
 
     // A blank placeholder image: its name and a size of one world unit.
     public class Sprite : Object
     {
-        public Bounds bounds { get; set; } = new Bounds(Vector3.zero, new Vector3(1, 1, 0));
+        public Bounds bounds { get; set; } = new Bounds { size = new Vector3(1, 1, 0) };
     }
 
     public class Texture2D : Object { }
