@@ -409,7 +409,6 @@ public static class HostAssets
         GameObject go = Go(name);
         go.AddComponent<ParticleSystem>();
         if (selfDestroy) go.AddComponent<SelfDestroyParticleSystem>();
-        _prefabs[name] = go;
         return go;
     }
 
@@ -421,7 +420,6 @@ public static class HostAssets
         Sr(sprite, name, Settings.OverallSortingLayer, 50).color = new Color(1, 1, 1, 0);
         sprite.AddComponent<SpiralInverseMovement>().enabled = false;
         Go("Particles", go).AddComponent<ParticleSystem>();
-        _prefabs[name] = go;
         return go;
     }
 
@@ -432,10 +430,10 @@ public static class HostAssets
     {
         GameObject go = Go(name);
         Sr(go, sprite, "Default", order);
-        _prefabs[name] = go;
         return go;
     }
 
+    /// <summary>A child of parent, else a prefab root, kept by name.</summary>
     static GameObject Go(string name, GameObject parent = null)
     {
         GameObject go = new GameObject(name);

@@ -39,6 +39,7 @@ public static class HostProgram
             _assetsBuilt = true;
         }
         HostScenes.Register();
+        Engine.QuitRequested = false;
         UnityEngine.SceneManagement.SceneManager.LoadScene("LoadingScene");
         Engine.Step();
     }
@@ -66,9 +67,9 @@ public static class HostProgram
                     if (!Enum.TryParse(a[1], true, out KeyCode key)) { o.WriteLine("unknown key: " + a[1]); break; }
                     Input.HostKey(key); Steps(2);
                     break;
-                case "button": Rewired.ReInput.HostButton(a[1]); Steps(2); break;
-                case "axis": Rewired.ReInput.HostAxis(a[1], F(a, 2)); Steps(1); break;
-                case "click": Click(line.Trim().Substring(5).Trim(), o); break;
+                case "button": Rewired.ReInput.HostButton(Rest(a, 1, a.Length)); Steps(2); break;
+                case "axis": Rewired.ReInput.HostAxis(Rest(a, 1, a.Length - 1), F(a, a.Length - 1)); Steps(1); break;
+                case "click": Click(Rest(a, 1, a.Length), o); break;
                 case "slider":
                     Slider s = Find<Slider>(a[1]).FirstOrDefault();
                     if (s == null) o.WriteLine("no active slider " + a[1]);
@@ -97,6 +98,9 @@ public static class HostProgram
         return !Engine.QuitRequested;
     }
 
+    /// <summary>Words from..to-1 of the command: action and object names may hold spaces.</summary>
+    static string Rest(string[] a, int from, int to) => to > from ? string.Join(" ", a, from, to - from) : throw new FormatException();
+
     static float F(string[] a, int i) => float.Parse(a[i], CultureInfo.InvariantCulture);
 
     static void Steps(int n)
@@ -104,7 +108,7 @@ public static class HostProgram
         for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Step();
     }
 
-    static void Frames(float seconds) => Steps((int)Math.Round(seconds / Engine.DeltaTime));
+    static void Frames(float seconds) => Steps((int)Math.Ceiling(seconds / Engine.DeltaTime - 1e-4));
 
     /// <summary>Clicks the n-th (from 1) active button of that name (names may hold spaces); clones
     /// match without "(Clone)".</summary>
@@ -114,7 +118,6 @@ public static class HostProgram
         if (!Find<Button>(name).Any() && cut > 0 && int.TryParse(name.Substring(cut + 1), out n))
             name = name.Substring(0, cut);
         else n = 1;
-        if (name.Length == 0) throw new FormatException();
         Button b = Find<Button>(name).Skip(n - 1).FirstOrDefault();
         if (b == null) o.WriteLine("no active button " + name + (n > 1 ? " " + n : ""));
         else if (!b.IsInteractable()) o.WriteLine("button " + name + " is not interactable");

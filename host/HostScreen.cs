@@ -27,10 +27,13 @@ public static class HostScreen
     public static void Print(TextWriter o)
     {
         o.WriteLine("scene " + Engine.CurrentScene);
+        Camera cam = Camera.main;
+        if (cam != null)
+            o.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0:0.##},{1:0.##} size {2:0.##}", cam.transform.position.x, cam.transform.position.y, cam.orthographicSize));
         var sprites = new Dictionary<string, List<string>>();
         foreach (GameObject g in Walk())
         {
-            string name = BaseName(g.name);
+            string name = g.name == "New Game Object" && g.transform.parent != null ? g.transform.parent.name + "/-" : BaseName(g.name);
             float group = GroupAlpha(g.transform);
             var button = g.GetComponent<Button>();
             if (button != null && button.enabled)
@@ -48,14 +51,16 @@ public static class HostScreen
                 && (g.transform.parent == null || Label(g.transform.parent) != text))
                 o.WriteLine("text " + name + " \"" + text.text.Replace("\n", "\\n") + "\"" + Alpha(group * text.color.a));
             var image = g.GetComponent<Image>();
-            if (image != null && image.enabled && button == null && group * image.color.a > 0.005f)
+            if (image != null && image.enabled && image.sprite != null && button == null && group * image.color.a > 0.005f
+                && g.transform.parent?.GetComponent<Button>() == null)
                 o.WriteLine("image " + name + " " + SpriteName(image.sprite) + Alpha(group * image.color.a));
             var ps = g.GetComponent<ParticleSystem>();
             if (ps != null && ps.isPlaying && ps.emission.enabled) o.WriteLine("particles " + name + Where(g));
             var sr = g.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled && sr.sprite != null && sr.color.a > 0.005f)
             {
-                string key = "sprite " + name + " " + SpriteName(sr.sprite) + Alpha(sr.color.a);
+                double z = Math.Round(g.transform.rotation.eulerAngles.z) % 360;
+                string key = "sprite " + BoardName(g) + " " + SpriteName(sr.sprite) + Alpha(sr.color.a) + (z == 0 ? "" : " r=" + z);
                 if (!sprites.TryGetValue(key, out List<string> tiles)) sprites[key] = tiles = new List<string>();
                 tiles.Add(Where(g));
             }
@@ -63,20 +68,43 @@ public static class HostScreen
         foreach (var s in sprites)
         {
             List<string> tiles = s.Value.Where(t => t != "").ToList();
-            string where = tiles.Count == 0 ? "" : tiles.Count <= 6 ? string.Join("", tiles) : tiles.First() + " .." + tiles.Last();
+            string where = tiles.Count == 0 ? "" : tiles.Count <= 6 ? string.Join("", tiles) : Bounds(tiles);
             o.WriteLine(s.Key + (s.Value.Count > 1 ? " x" + s.Value.Count : "") + where);
         }
         foreach (string label in GUI.HostLabels) o.WriteLine("label \"" + label + "\"");
         foreach (string sound in DeAudioManager.HostDescribe()) o.WriteLine("sound " + sound);
     }
 
-    /// <summary>A button's label: the Text of its child named "Text".</summary>
+    /// <summary>A board item's sprite is named after its prefab: "HeroPrefab/Sprite".</summary>
+    static string BoardName(GameObject g)
+    {
+        for (Transform t = g.transform; t.parent != null; t = t.parent)
+            if (Item(t.parent) != null) return BaseName(t.name) + (t == g.transform ? "" : "/" + BaseName(g.name));
+        return BaseName(g.name);
+    }
+
+    /// <summary>The tiled item of the object's controller (a GenericTiledItemController), or null.</summary>
+    static TiledItem Item(Transform t)
+    {
+        foreach (Component c in t.GetComponents<Component>())
+            if (c?.GetType().GetProperty("Item")?.GetValue(c) is TiledItem item) return item;
+        return null;
+    }
+
+    /// <summary>A button's label: the first Text of its active children.</summary>
     static Text Label(Transform button)
     {
         if (button.GetComponent<Button>() == null) return null;
         foreach (Transform c in button)
-            if (c.name == "Text" && c.gameObject.activeSelf) return c.GetComponent<Text>();
+            if (c.gameObject.activeSelf && c.GetComponent<Text>() is Text t) return t;
         return null;
+    }
+
+    /// <summary>The box of many tiles: " (x0,y0)..(x1,y1)".</summary>
+    static string Bounds(List<string> tiles)
+    {
+        var p = tiles.Select(t => t.Trim(' ', '(', ')').Split(',').Select(double.Parse).ToArray()).ToList();
+        return " (" + p.Min(q => q[0]) + "," + p.Min(q => q[1]) + ")..(" + p.Max(q => q[0]) + "," + p.Max(q => q[1]) + ")";
     }
 
     static string SpriteName(Sprite s) => s == null ? "-" : s.name;
@@ -109,11 +137,10 @@ public static class HostScreen
         while (root.parent != null && root.parent.parent != null) root = root.parent;
         if (root.parent == null || root.parent.name != "GameZone" || !root.name.EndsWith("Layer")) return "";
         for (Transform t = g.transform; t != null; t = t.parent)
-            foreach (Component c in t.GetComponents<Component>())
-            {
-                var item = c?.GetType().GetProperty("Item")?.GetValue(c) as TiledItem;
-                if (item?.Coordinates != null) return " (" + item.Coordinates.x + "," + item.Coordinates.y + ")";
-            }
+        {
+            TiledItem item = Item(t);
+            if (item?.Coordinates != null) return " (" + item.Coordinates.x + "," + item.Coordinates.y + ")";
+        }
         Vector2 size = ScriptableObjectsManager.Settings.TileSize;
         Vector3 p = g.transform.position;
         return " (" + Math.Floor(p.x / size.x) + "," + Math.Floor(p.y / size.y) + ")";

@@ -49,7 +49,6 @@ namespace UnityEngine
         double until;
         int mark;
 
-        internal string Dbg => wait + " " + string.Join(",", stack);
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;

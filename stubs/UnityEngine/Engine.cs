@@ -67,17 +67,14 @@ namespace UnityEngine
                     destroyQueue.Remove(d);
                     Object.DestroyImmediate(d.obj);
                 }
-            if (pendingScene != null && pendingOp != null && (pendingOp.progress = Math.Min(0.9f, pendingOp.progress + 0.3f)) < 0.89f)
-            {
-                // an asynchronous load shows its progress for a few frames first
-            }
+            if (pendingOp != null && pendingOp.progress < 0.89f)
+                pendingOp.progress = Math.Min(0.9f, pendingOp.progress + 0.3f); // an async load shows progress first
             else if (pendingScene != null)
             {
                 var op = pendingOp;
                 Load(pendingScene);
                 if (op != null) { op.progress = 1f; op.isDone = true; }
             }
-            if (frame % 45 == 0) foreach (var c in coroutines) if (!c.done) Console.Error.WriteLine($"DBG {frame} {c.owner.GetType().Name} {c.routine} {c.Dbg}");
             coroutines.RemoveAll(c => c.done);
             behaviours.RemoveAll(b => b.destroyed);
             objects.RemoveAll(g => g.destroyed);
@@ -118,7 +115,7 @@ namespace UnityEngine
         internal static void Refresh(Component c)
         {
             var g = c.go;
-            if (c.destroyed || g.asset) return;
+            if (c.destroyed || g.asset || g.dying) return;
             bool active = g.activeInHierarchy;
             if (!c.awoken)
             {
@@ -134,15 +131,10 @@ namespace UnityEngine
                 if (c.destroyed) return;
                 active = g.activeInHierarchy;
             }
-            if (c is Behaviour b && b._enabled && active != b.live)
+            if (c is Behaviour b && (b._enabled && active) != b.live)
             {
-                b.live = active;
-                Send(c, active ? "OnEnable" : "OnDisable");
-            }
-            else if (c is Behaviour d && !d._enabled && d.live)
-            {
-                d.live = false;
-                Send(c, "OnDisable");
+                b.live = !b.live;
+                Send(c, b.live ? "OnEnable" : "OnDisable");
             }
         }
 
@@ -193,10 +185,10 @@ namespace UnityEngine
                 if (t.IsValueType || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
                 object v = null;
                 if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t);
-                else if (depth < 7 && Object.SerializableClass(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t, true);
+                else if (depth < 7 && Object.SerializableClass(t))
                 {
-                    v = Activator.CreateInstance(t);
+                    v = Activator.CreateInstance(t, true);
                     Fill(v, depth + 1);
                 }
                 if (v != null) f.SetValue(o, v);

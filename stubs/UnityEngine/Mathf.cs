@@ -13,6 +13,7 @@ namespace UnityEngine
         public static float Min(float a, float b) => Math.Min(a, b);
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Round(float f) => (float)Math.Round(f);
         public static float Clamp01(float f) => f < 0 ? 0 : f > 1 ? 1 : f;
     }
 }

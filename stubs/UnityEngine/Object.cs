@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine (UnityEngine.Object): names, a destroyed object equal to null, Instantiate
-// (a deep copy of the hierarchy, references inside it remapped to the copy), Destroy and DestroyImmediate.
+// (a deep copy of the hierarchy and its components' fields; references inside it remapped to the copy),
+// Destroy and DestroyImmediate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -97,8 +98,8 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new();
 
-        // Instance fields below the engine's own classes: all of them for stand-in classes (their state is the
-        // engine's), the ones Unity serializes (public or [SerializeField], not [NonSerialized]) for game classes.
+        // Instance fields below the engine's own classes; C# events and delegates of game classes stay out, as
+        // Unity never copies them.
         internal static FieldInfo[] Fields(Type t)
         {
             if (fieldCache.TryGetValue(t, out var r)) return r;
@@ -106,14 +107,15 @@ namespace UnityEngine
             for (var x = t; x != typeof(object) && x != typeof(Object) && x != typeof(Component) && x != typeof(Behaviour)
                  && x != typeof(MonoBehaviour) && x != typeof(Transform) && x != typeof(ScriptableObject); x = x.BaseType)
                 foreach (var f in x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (x.Assembly == typeof(Object).Assembly || (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
-                        && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !typeof(Delegate).IsAssignableFrom(f.FieldType))
+                    if (x.Assembly == typeof(Object).Assembly || !typeof(Delegate).IsAssignableFrom(f.FieldType))
                         list.Add(f);
             return fieldCache[t] = list.ToArray();
         }
 
+        // Classes copied member by member: [Serializable] ones of the game and the stand-ins' own (UnityEvent...).
         internal static bool SerializableClass(Type t) => t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t)
             && !typeof(Delegate).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System")
+            && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
             && (t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false));
 
         static void CopyFields(object src, object dst, Dictionary<object, object> map)
