@@ -2,12 +2,10 @@
 // inspector fields, then activates the roots in order (Global Controllers first), so every Awake sees
 // its fields set, as after Unity's scene load. UI list items that the pages Instantiate are prefabs.
 using System.Collections.Generic;
-using DG.Tweening;
 using Rewired;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 
@@ -70,8 +68,8 @@ public static class HostScenes
         page.ObjectivesCounterPanel = Ui("ObjectivesCounterPanel", main);
         Img("ObjectivesIcon", page.ObjectivesCounterPanel, "ObjectivesCounterIcon");
         page.ObjectivesCounterText = Txt("ObjectivesCounterText", page.ObjectivesCounterPanel, "0");
-        page.ChapterRequirementsPanel = Ui("ChapterRequirementsPanel", main);
-        page.ChapterRequirementsPanel.AddComponent<CanvasGroup>();
+        page.ChapterRequirementsPanel = Ui("ChapterRequirementsPanel", main, false);
+        page.ChapterRequirementsPanel.AddComponent<CanvasGroup>().alpha = 0;
         Img("LockIcon", page.ChapterRequirementsPanel, "ChapterLocked");
         page.ChapterRequirementsText = Txt("ChapterRequirementsText", page.ChapterRequirementsPanel, "");
         Btn("SettingsButton", main, page.SettingsButtonClickHandler);
@@ -98,7 +96,10 @@ public static class HostScenes
         var view = pageGo.AddComponent<GameView>();
         var nav = pageGo.AddComponent<NavigationController>();
         var cm = pageGo.AddComponent<CutscenesManager>();
-        pageGo.AddComponent<ShadowController>();
+        var shadows = pageGo.AddComponent<ShadowController>();
+        shadows.StrengthOverTime = Curve(0.3f, 0.3f);
+        shadows.OffsetOverTime = Curve(0.08f, 0.12f);
+        shadows.AngleOverTime = Curve(0.1f, 0.3f);
         var page = pageGo.AddComponent<GamePage>();
         gm.GlobalControllers = view.GlobalControllers = gc;
         cm.PoolScenes = Cutscenes(PoolCutscenes);
@@ -205,7 +206,7 @@ public static class HostScenes
         cc.InputManagerPrefab = _inputManager;
         cc.CutSceneContainer = container;
         GameObject canvas = Root("Canvas");
-        Txt("Text", canvas, "Well done!");
+        Txt("Message", canvas, "Well done!");
         Btn("NextButton", canvas, cc.OnCutsceneEnd, ">");
         Debugging(gc, null);
     }
@@ -302,7 +303,7 @@ public static class HostScenes
     {
         GameObject go = Ui("AchievementsNotificationPanel", Ui("NotificationCanvas", canvas, false), false);
         go.AddComponent<CanvasGroup>().alpha = 0;
-        go.AddComponent<AchievementsNotificationPanel>().Text = Txt("Text", go, "");
+        go.AddComponent<AchievementsNotificationPanel>().Text = Txt("NotificationText", go, "");
         return go;
     }
 
@@ -311,10 +312,12 @@ public static class HostScenes
     {
         GameObject go = Ui(name, parent, false);
         var anim = go.AddComponent<AnimationWinController>();
-        anim.Image = Img("Image", go, "Animation" + frames + "_1");
+        anim.Image = Img(name + "Image", go, "Animation" + frames + "_1");
         Frames(anim.Image.gameObject, 0.1f, "Animation" + frames + "_1", "Animation" + frames + "_2", "Animation" + frames + "_3");
         return go;
     }
+
+    static AnimationCurve Curve(float from, float to) => new AnimationCurve(new Keyframe(0, from), new Keyframe(1, to));
 
     static Cutscene[] Cutscenes(string[] names) => System.Array.ConvertAll(names, n => new Cutscene { SceneName = n });
 
@@ -344,7 +347,7 @@ public static class HostScenes
         _levelButton.AddComponent<Animator>();
         var lbc = _levelButton.AddComponent<LevelButtonController>();
         AddButton(_levelButton, lbc.ClickHandler, "LevelButton");
-        lbc.Image = Img("Image", _levelButton, "LevelButtonBuoy").gameObject;
+        lbc.Image = Img("Buoy", _levelButton, "LevelButtonBuoy").gameObject;
         lbc.NumberText = Txt("NumberText", _levelButton, "");
         lbc.ObjectivesPanel = Ui("ObjectivesPanel", _levelButton).transform;
         lbc.ObjectiveFulfilIndicatorPrefab = _indicator;
@@ -372,8 +375,8 @@ public static class HostScenes
         // Achievement line of the achievements list
         _achievement = Ui("Achievement", null);
         var sa = _achievement.AddComponent<SingleAchievementDisplayInList>();
-        sa.Text = Txt("Text", _achievement, "");
-        sa.Image = Img("Image", _achievement, "AchievementLocked");
+        sa.Text = Txt("AchievementText", _achievement, "");
+        sa.Image = Img("AchievementImage", _achievement, "AchievementLocked");
         Frames(sa.Image.gameObject, 0, "AchievementLocked", "AchievementDone");
         Engine.CreatingAssets = false;
     }

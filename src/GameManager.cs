@@ -289,7 +289,7 @@ public class GameManager : MonoBehaviour
                 {
                     currentResult = new UserLevelResult(UserDataManager.CurrentChapter, UserDataManager.CurrentLevel, false);
                 }
-                if (currentResult.ObjectivesFulfilment == null)
+                if (currentResult.ObjectivesFulfilment == null || currentResult.ObjectivesFulfilment.Length == 0)
                 {
                     currentResult.ObjectivesFulfilment = new ObjectiveResultEnum[Level.Objectives.Count];
                 }
@@ -1624,7 +1624,7 @@ public class GameManager : MonoBehaviour
 
         if (Level.Objectives != null)
         {
-            if (levelResult.ObjectivesFulfilment == null)
+            if (levelResult.ObjectivesFulfilment == null || levelResult.ObjectivesFulfilment.Length == 0)
             {
                 levelResult.ObjectivesFulfilment = new ObjectiveResultEnum[Level.Objectives.Count];
                 _previousObjectiveResults = new ObjectiveResultEnum[Level.Objectives.Count];
