@@ -1,5 +1,6 @@
 // The host's `screen` command: what a player would see, one line an item. Active objects only; what
-// is fully transparent is left out. Board sprites show their tile; like sprites are grouped.
+// is fully transparent is left out. Board sprites show their tile and [material] (but the default);
+// like sprites are grouped. The camera line names the image effects on.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +17,8 @@ public static class HostScreen
 
     static IEnumerable<GameObject> Walk(GameObject g)
     {
-        if (!g.activeSelf) yield break;
+        // The camera does not draw the layer the game hides objects on.
+        if (!g.activeSelf || LayerMask.LayerToName(g.layer) == "Hidden") yield break;
         yield return g;
         foreach (Transform c in g.transform)
             foreach (GameObject x in Walk(c.gameObject)) yield return x;
@@ -29,7 +31,8 @@ public static class HostScreen
         o.WriteLine("scene " + Engine.CurrentScene);
         Camera cam = Camera.main;
         if (cam != null)
-            o.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0:0.##},{1:0.##} size {2:0.##}", cam.transform.position.x, cam.transform.position.y, cam.orthographicSize));
+            o.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0:0.##},{1:0.##} size {2:0.##}", cam.transform.position.x, cam.transform.position.y, cam.orthographicSize)
+                + (On<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>(cam) ? " vignette" : "") + (On<UnityStandardAssets.ImageEffects.BlurOptimized>(cam) ? " blur" : ""));
         var sprites = new Dictionary<string, List<string>>();
         foreach (GameObject g in Walk())
         {
@@ -57,10 +60,12 @@ public static class HostScreen
             var ps = g.GetComponent<ParticleSystem>();
             if (ps != null && ps.isPlaying && ps.emission.enabled) o.WriteLine("particles " + name + Where(g));
             var sr = g.GetComponent<SpriteRenderer>();
-            if (sr != null && sr.enabled && sr.sprite != null && sr.color.a > 0.005f)
+            Vector3 scale = g.transform.lossyScale; // a sprite shrunk to nothing is not seen
+            if (sr != null && sr.enabled && sr.sprite != null && sr.color.a > 0.005f && scale.x != 0 && scale.y != 0)
             {
                 double z = Math.Round(g.transform.rotation.eulerAngles.z) % 360;
-                string key = "sprite " + BoardName(g) + " " + SpriteName(sr.sprite) + Alpha(sr.color.a) + (z == 0 ? "" : " r=" + z);
+                string mat = sr.sharedMaterial?.name, key = "sprite " + BoardName(g) + " " + SpriteName(sr.sprite) + Alpha(sr.color.a) + (z == 0 ? "" : " r=" + z)
+                    + "\t" + (string.IsNullOrEmpty(mat) || mat == "SpriteDefault" ? "" : " [" + mat + "]");
                 if (!sprites.TryGetValue(key, out List<string> tiles)) sprites[key] = tiles = new List<string>();
                 tiles.Add(Where(g));
             }
@@ -69,7 +74,8 @@ public static class HostScreen
         {
             List<string> tiles = s.Value.Where(t => t != "").ToList();
             string where = tiles.Count == 0 ? "" : tiles.Count <= 6 ? string.Join("", tiles) : Bounds(tiles);
-            o.WriteLine(s.Key + (s.Value.Count > 1 ? " x" + s.Value.Count : "") + where);
+            string[] k = s.Key.Split('\t');
+            o.WriteLine(k[0] + (s.Value.Count > 1 ? " x" + s.Value.Count : "") + where + k[1]);
         }
         foreach (string label in GUI.HostLabels) o.WriteLine("label \"" + label + "\"");
         foreach (string sound in DeAudioManager.HostDescribe()) o.WriteLine("sound " + sound);
@@ -107,6 +113,8 @@ public static class HostScreen
         return " (" + p.Min(q => q[0]) + "," + p.Min(q => q[1]) + ")..(" + p.Max(q => q[0]) + "," + p.Max(q => q[1]) + ")";
     }
 
+    static bool On<T>(Camera cam) where T : Behaviour => cam.GetComponent<T>() is T e && e.enabled;
+
     static string SpriteName(Sprite s) => s == null ? "-" : s.name;
 
     static string Alpha(float a) => a >= 0.995f ? "" : " a=" + a.ToString("0.00", CultureInfo.InvariantCulture);
@@ -130,13 +138,13 @@ public static class HostScreen
     }
 
     /// <summary>" (x,y)": the board tile of an object in a layer of the GameZone, its tiled item's
-    /// coordinates, else its position over the tile size; "" off the board.</summary>
+    /// coordinates, else (and in a restored layer) its position over the tile size; "" off the board.</summary>
     static string Where(GameObject g)
     {
         Transform root = g.transform;
         while (root.parent != null && root.parent.parent != null) root = root.parent;
-        if (root.parent == null || root.parent.name != "GameZone" || !root.name.EndsWith("Layer")) return "";
-        for (Transform t = g.transform; t != null; t = t.parent)
+        if (root.parent == null || root.parent.name != "GameZone" || root == g.transform) return "";
+        for (Transform t = g.transform; t != null && root.name.EndsWith("Layer"); t = t.parent)
         {
             TiledItem item = Item(t);
             if (item?.Coordinates != null) return " (" + item.Coordinates.x + "," + item.Coordinates.y + ")";

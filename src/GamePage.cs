@@ -591,6 +591,7 @@ public class GamePage : MonoBehaviour {
 
     public void OnPlayerAttemptTargetSelection() {
         LastTargetInputCoords.Empty();
+        _currentTargetInputCoords = null; // each selection starts from the hero, as shown
         _boardInputMode = BoardInputModeEnum.ListenToTarget;
         StartListeningToUserInput();
     }

@@ -36,6 +36,8 @@ public class NPCController : CharacterBaseController, IMoveableNPCController {
 		if (_moveBehaviour != null) {
 			_moveBehaviour.MoveableController = this;
 			Item.LoadMovingValues(_moveBehaviour.NbMovesPerTurnByDefault, 0, preserveExistingValues);
+		} else {
+			Item.LoadMovingValues(0, 0, preserveExistingValues); // a static NPC's moves, read by a moves-per-turn effect
 		}
 
 		bool canReceiveMolusByDefault = false;

@@ -52,7 +52,11 @@ namespace DG.DeAudio
 
         public static void Stop() => sources.Clear();
 
-        public static void Stop(DeAudioGroupId group) => sources.RemoveAll(s => s.group == group);
+        // A stopped source stays in its group, rewound, so that Resume plays it again.
+        public static void Stop(DeAudioGroupId group)
+        {
+            foreach (Source s in sources) if (s.group == group) { s.paused = true; s.time = 0; }
+        }
 
         // Resumes the group's paused sources; a volume of 0 or more also becomes the group's volume.
         public static void Resume(DeAudioGroupId group, float volume = -1)
@@ -63,9 +67,7 @@ namespace DG.DeAudio
 
         public static void SetVolume(DeAudioGroupId group, float volume)
         {
-            Group g = Get(group);
-            g.fading = false;
-            g.volume = volume;
+            Get(group).volume = volume; // a running fade goes on
         }
 
         public static void FadeTo(DeAudioGroupId group, float to, float duration) => Fade(group, to, duration, null);
