@@ -95,7 +95,7 @@ public class BagItemController : MonoBehaviour
 
     public void EnableActions()
     {
-        _button.interactable = true;
+        _button.interactable = !IsEmpty; // an empty slot has no molus to activate
 
         if (MolusImage.sprite != null)
         {

@@ -106,7 +106,7 @@ public class MolusJobsTests
     public void TheWaterGunsChargesGoOneAThrowAndEachAimStartsFromTheHero()
     {
         // 3-1: WaterGun (3 charges) from (4,2) on the static NPC (5,2); from (3,2) on the empty tile (4,2);
-        // from (4,2) on nothing; then Space no longer takes it out.
+        // from (4,2) on nothing; then Space no longer takes it out and its slot cannot be clicked.
         string[] s = Play(3, 1, "R R R | S r key:Space wait:0.8 | W L S r | key:Space wait:0.8 | W R S key:Space w | W L S |");
         Assert.True(Seen(s[0], "BadgeText \"3\""));
         Assert.True(Seen(s[1], "BadgeText \"2\"") && Seen(s[1], "ImpactParticleSystem", "(5,2)"));
@@ -116,6 +116,7 @@ public class MolusJobsTests
         Assert.False(Seen(s[3], "ImpactParticleSystem", "(4,2)"));
         Assert.True(Seen(s[4], "sound FX ThrowOnNothing"));
         Assert.False(Seen(s[5], "EffectiveMolusOnHeroImage") || Seen(s[5], "WaterHighlight"));
+        Assert.True(Seen(s[5], "MolusTargetWaterGun Button off"));
     }
 
     [Fact]
