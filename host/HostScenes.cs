@@ -173,7 +173,7 @@ public static class HostScenes
         op.SubPanel = Ui("Objectives", page.ObjectivesPanel).transform;
         op.ObjectiveContainerPrefab = _objectiveContainer;
 
-        page.InfoPanel = Ui("InfoPanel", canvas, false);
+        page.InfoPanel = Ui("InfoPanel", canvas); // active: its Awake hides it, Show fades it in
         page.InfoPanel.AddComponent<CanvasGroup>();
         var info = page.InfoPanel.AddComponent<InfoPanel>();
         nav.InfoPanel = info;

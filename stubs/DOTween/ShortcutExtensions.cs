@@ -21,20 +21,20 @@ namespace DG.Tweening
         public static Tweener DOMove(this Transform t, Vector3 end, float duration, bool snapping = false) =>
             To(t, duration, () => { Vector3 s = t.position; return k => t.position = Lerp(s, end, k); });
 
-        public static Tweener DOMoveY(this Transform t, float end, float duration, bool snapping = false) =>
+        public static Tweener DOMoveY(this Transform t, float end, float duration) =>
             To(t, duration, () => { float s = t.position.y; return k => { Vector3 p = t.position; p.y = Lerp(s, end, k); t.position = p; }; });
 
-        public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration, bool snapping = false) =>
+        public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration) =>
             To(t, duration, () => { Vector3 s = t.localPosition; return k => t.localPosition = Lerp(s, end, k); });
 
-        public static Tweener DOLocalMoveX(this Transform t, float end, float duration, bool snapping = false) =>
+        public static Tweener DOLocalMoveX(this Transform t, float end, float duration) =>
             To(t, duration, () => { float s = t.localPosition.x; return k => { Vector3 p = t.localPosition; p.x = Lerp(s, end, k); t.localPosition = p; }; });
 
-        public static Tweener DOLocalMoveY(this Transform t, float end, float duration, bool snapping = false) =>
+        public static Tweener DOLocalMoveY(this Transform t, float end, float duration) =>
             To(t, duration, () => { float s = t.localPosition.y; return k => { Vector3 p = t.localPosition; p.y = Lerp(s, end, k); t.localPosition = p; }; });
 
         // Blendable moves add their change since the last frame, so several can act on one transform.
-        public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 by, float duration, bool snapping = false) =>
+        public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 by, float duration) =>
             To(t, duration, () => { float last = 0; return k => { t.localPosition += by * (k - last); last = k; }; });
 
         public static Tweener DOScale(this Transform t, Vector3 end, float duration) =>
@@ -46,10 +46,10 @@ namespace DG.Tweening
         public static Tweener DORotate(this Transform t, Vector3 end, float duration, RotateMode mode = RotateMode.Fast) =>
             To(t, duration, () => { Vector3 s = t.rotation.eulerAngles, by = Shortest(s, end); return k => t.rotation = Quaternion.Euler(s + by * k); });
 
-        public static Tweener DOLocalRotate(this Transform t, Vector3 end, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DOLocalRotate(this Transform t, Vector3 end, float duration, RotateMode mode) =>
             To(t, duration, () => { Vector3 s = t.localRotation.eulerAngles, by = Shortest(s, end); return k => t.localRotation = Quaternion.Euler(s + by * k); });
 
-        public static Tweener DOBlendableRotateBy(this Transform t, Vector3 by, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DOBlendableRotateBy(this Transform t, Vector3 by, float duration) =>
             To(t, duration, () => { float last = 0; return k => { t.rotation = Quaternion.Euler(by * (k - last)) * t.rotation; last = k; }; });
 
         static Vector3 Shortest(Vector3 s, Vector3 e) => new Vector3(Wrap(e.x - s.x), Wrap(e.y - s.y), Wrap(e.z - s.z));
@@ -60,13 +60,13 @@ namespace DG.Tweening
             return a > 180 ? a - 360 : a <= -180 ? a + 360 : a;
         }
 
-        public static Tweener DOShakePosition(this Transform t, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true) =>
+        public static Tweener DOShakePosition(this Transform t, float duration, float strength, int vibrato, float randomness, bool snapping, bool fadeOut) =>
             t.DOShakePosition(duration, new Vector3(strength, strength, strength), vibrato, randomness, snapping, fadeOut);
 
         public static Tweener DOShakePosition(this Transform t, float duration, Vector3 strength, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true) =>
             Shake(t, duration, () => t.localPosition, v => t.localPosition = v, strength, vibrato, randomness, fadeOut);
 
-        public static Tweener DOShakeScale(this Transform t, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool fadeOut = true) =>
+        public static Tweener DOShakeScale(this Transform t, float duration, float strength, int vibrato, float randomness, bool fadeOut) =>
             t.DOShakeScale(duration, new Vector3(strength, strength, strength), vibrato, randomness, fadeOut);
 
         public static Tweener DOShakeScale(this Transform t, float duration, Vector3 strength, int vibrato = 10, float randomness = 90, bool fadeOut = true) =>
@@ -96,10 +96,10 @@ namespace DG.Tweening
                 };
             }).SetEase(Ease.Linear);
 
-        public static Tweener DOSizeDelta(this RectTransform t, Vector2 end, float duration, bool snapping = false) =>
+        public static Tweener DOSizeDelta(this RectTransform t, Vector2 end, float duration) =>
             To(t, duration, () => { Vector2 s = t.sizeDelta; return k => t.sizeDelta = s + (end - s) * k; });
 
-        public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration, bool snapping = false) =>
+        public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration) =>
             To(t, duration, () => { float s = t.anchoredPosition.x; return k => { Vector2 p = t.anchoredPosition; p.x = Lerp(s, end, k); t.anchoredPosition = p; }; });
 
         public static Tweener DOFade(this SpriteRenderer r, float alpha, float duration) =>

@@ -59,7 +59,7 @@ namespace DG.DeAudio
         }
 
         // Resumes the group's paused sources; a volume of 0 or more also becomes the group's volume.
-        public static void Resume(DeAudioGroupId group, float volume = -1)
+        public static void Resume(DeAudioGroupId group, float volume)
         {
             if (volume >= 0) SetVolume(group, volume);
             foreach (Source s in sources) if (s.group == group) s.paused = false;

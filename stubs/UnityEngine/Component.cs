@@ -12,13 +12,18 @@ namespace UnityEngine
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 
-        internal virtual void Kill()
+        internal void Disable()
         {
-            if (destroyed || this is Transform) return;
             if (this is MonoBehaviour m) Engine.StopCoroutines(m);
             if (this is Behaviour b && b.live) { b.live = false; Engine.Send(this, "OnDisable"); }
+        }
+
+        internal void Kill()
+        {
+            if (destroyed || this is Transform) return;
+            Disable();
             if (awoken) Engine.Send(this, "OnDestroy");
             destroyed = true;
             go.comps.Remove(this);

@@ -5,9 +5,9 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static void Log(object message, Object context = null) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message, Object context = null) => Console.Error.WriteLine("Warning: " + message);
-        public static void LogError(object message, Object context = null) => Console.Error.WriteLine("Error: " + message);
-        public static void LogException(Exception exception, Object context = null) => Console.Error.WriteLine("Exception: " + exception);
+        public static void Log(object message, Object context) => Console.Error.WriteLine(message);
+        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
+        public static void LogError(object message, Object context) => Console.Error.WriteLine("Error: " + message);
+        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
 }

@@ -185,7 +185,7 @@ namespace UnityEngine
                 if (t.IsValueType || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(o) != null) continue;
                 object v = null;
                 if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(t, true);
+                else if (JsonUtility.IsList(t)) v = Activator.CreateInstance(t, true);
                 else if (depth < 7 && Object.SerializableClass(t))
                 {
                     v = Activator.CreateInstance(t, true);

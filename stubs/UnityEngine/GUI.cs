@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter }
+    public enum TextAnchor { UpperCenter }
 
     public class GUIStyle
     {

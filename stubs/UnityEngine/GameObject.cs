@@ -101,24 +101,24 @@ namespace UnityEngine
             results.AddRange(GetComponents<T>());
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
         {
-            var all = GetComponentsInChildren<T>(includeInactive);
+            var all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default;
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var r = new List<T>();
-            Collect(r, includeInactive);
+            Collect(r);
             return r.ToArray();
         }
 
-        void Collect<T>(List<T> r, bool includeInactive)
+        void Collect<T>(List<T> r)
         {
-            if (!includeInactive && !activeInHierarchy) return;
+            if (!activeInHierarchy) return;
             foreach (var c in comps) if (c is T t) r.Add(t);
-            foreach (var ch in tr.children) ch.go.Collect(r, includeInactive);
+            foreach (var ch in tr.children) ch.go.Collect(r);
         }
 
         public static GameObject FindGameObjectWithTag(string tag)
@@ -142,11 +142,7 @@ namespace UnityEngine
             Tree(tree);
             foreach (var g in tree) g.dying = true;
             foreach (var g in tree)
-                foreach (var c in g.comps.ToArray())
-                {
-                    if (c is MonoBehaviour m) Engine.StopCoroutines(m);
-                    if (c is Behaviour b && b.live) { b.live = false; Engine.Send(c, "OnDisable"); }
-                }
+                foreach (var c in g.comps.ToArray()) c.Disable();
             foreach (var g in tree)
                 foreach (var c in g.comps.ToArray())
                     if (c.awoken) Engine.Send(c, "OnDestroy");

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     public enum KeyCode { Space, Escape, UpArrow, DownArrow, RightArrow, LeftArrow, KeypadPlus, KeypadMinus, L, O, R, F1, F2, F3, F4, F5, F6, F7, F8, F9 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {

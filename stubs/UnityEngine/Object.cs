@@ -144,7 +144,7 @@ namespace UnityEngine
                 for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map), i);
                 return na;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (JsonUtility.IsList(t))
             {
                 var nl = (IList)Activator.CreateInstance(t);
                 foreach (var e in (IList)v) nl.Add(CopyValue(e, map));

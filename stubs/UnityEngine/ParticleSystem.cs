@@ -16,8 +16,8 @@ namespace UnityEngine
             readonly ParticleSystem _ps;
             internal MainModule(ParticleSystem ps) { _ps = ps; }
             public float duration => _ps._duration;
-            public MinMaxCurve startLifetime { get => _ps._startLifetime; set => _ps._startLifetime = value; }
-            public float startLifetimeMultiplier { get => _ps._startLifetime.constantMax; set => _ps._startLifetime.constantMax = value; }
+            public MinMaxCurve startLifetime { set => _ps._startLifetime = value; }
+            public float startLifetimeMultiplier { set => _ps._startLifetime.constantMax = value; }
         }
 
         public struct EmissionModule

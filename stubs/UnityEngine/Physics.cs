@@ -49,8 +49,7 @@ namespace UnityEngine
         // Slab test of the ray against the box's world bounds.
         static bool Hit(Ray ray, BoxCollider box, out float dist)
         {
-            Vector3 s = new Vector3(1, 1, 1), p = box.transform.position;
-            for (var t = box.transform; t != null; t = t.parent) s = new Vector3(s.x * t.localScale.x, s.y * t.localScale.y, s.z * t.localScale.z);
+            Vector3 s = box.transform.lossyScale, p = box.transform.position;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z }, d = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] mid = { p.x + box.center.x * s.x, p.y + box.center.y * s.y, p.z + box.center.z * s.z };
             float[] half = { Math.Abs(box.size.x * s.x) / 2, Math.Abs(box.size.y * s.y) / 2, Math.Abs(box.size.z * s.z) / 2 };

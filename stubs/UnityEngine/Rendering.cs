@@ -12,7 +12,7 @@ namespace UnityEngine
     // A blank placeholder image: its name and a size of one world unit.
     public class Sprite : Object
     {
-        public Bounds bounds { get; set; } = new Bounds { size = new Vector3(1, 1, 0) };
+        public Bounds bounds { get; } = new Bounds { size = new Vector3(1, 1, 0) };
     }
 
     public class Texture2D : Object { }

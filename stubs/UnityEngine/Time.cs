@@ -6,6 +6,6 @@ namespace UnityEngine
         public static float deltaTime => Engine.DeltaTime;
         public static float time => (float)Engine.time;
         public static int frameCount => Engine.frame;
-        public static float timeScale { get; set; } = 1f;
+        public static float timeScale => 1f;
     }
 }

@@ -12,7 +12,7 @@ namespace UnityEngine
         internal Vector3 lp, ls = Vector3.one;
         internal Quaternion lr = Quaternion.identity;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -52,8 +52,6 @@ namespace UnityEngine
             return new Vector3(Div(q.x, ls.x), Div(q.y, ls.y), Div(q.z, ls.z));
         }
 
-        public Vector3 TransformPoint(Vector3 p) => ToWorld(p);
-
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
@@ -71,7 +69,5 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => _parent is null ? ls : Vector3.Scale(_parent.lossyScale, ls);
-
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     }
 }
