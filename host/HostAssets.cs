@@ -279,8 +279,9 @@ public static class HostAssets
     {
         GameObject go = Character<HeroControllerSetup>(name, width, height, 0, 2, true, out GameObject body);
         go.AddComponent<MoveableHeroBehaviour>();
-        if (width > 1) go.AddComponent<PathFinding2x1BaseBehaviour>();
-        else if (height > 1) go.AddComponent<PathFinding1x2BaseBehaviour>();
+        // A board, kayak or noodle hero turns on its head, its tail as the alternative.
+        if (width > 1) go.AddComponent<PathFinding2x1BaseBehaviour>().PreviousDirRotationFactor = 1;
+        else if (height > 1) go.AddComponent<PathFinding1x2BaseBehaviour>().PreviousDirRotationFactor = 1;
         else go.AddComponent<PathFindingBaseBehaviour>();
         Set(go.AddComponent<MolusEffectHeroVisualBehaviour>(), "_receiverSprite", body);
         Shades(go, 3f);
