@@ -194,9 +194,9 @@ public static class HostAssets
         Molus<MolusEffectFreezeBehaviour>("MolusTargetDipNet", T.ByPlayerManualActivation, -1, 1, TargettableAreaShapeEnum.Square, 1);
         Molus<MolusEffectFreezeBehaviour>("MolusTargetWaterGun", T.ByPlayerManualActivation, 1, 3, TargettableAreaShapeEnum.DirectionLine, 4, typeof(MolusWaterGunBehaviour));
         Molus<MolusEffectFreezeBehaviour>("MolusHookPrefab", T.ByPlayerManualActivation, 2, 1, TargettableAreaShapeEnum.DirectionLine, 2, typeof(MolusHookBehaviour));
-        Molus<MolusEffectSizeChangedBehaviour>("MolusSize1x2PoolBoardPrefab", T.ByPlayerManualActivation, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size1x2PoolBoard;
-        Molus<MolusEffectSizeChangedBehaviour>("MolusSize1x2KayakPrefab", T.ByPlayerManualActivation, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size1x2Kayak;
-        Molus<MolusEffectSizeChangedBehaviour>("MolusSize2x1PoolNoodlePrefab", T.ByPlayerManualActivation, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size2x1PoolNoodle;
+        Molus<MolusEffectSizeChangedBehaviour>("MolusSize1x2PoolBoardPrefab", T.OnEncounterHeroOnly, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size1x2PoolBoard;
+        Molus<MolusEffectSizeChangedBehaviour>("MolusSize1x2KayakPrefab", T.OnEncounterHeroOnly, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size1x2Kayak;
+        Molus<MolusEffectSizeChangedBehaviour>("MolusSize2x1PoolNoodlePrefab", T.OnEncounterHeroOnly, 5).SizeChangedType = SizeChangeMolusEffectTypeEnum.Size2x1PoolNoodle;
         // A trap: whoever swims onto it is frozen for good.
         Molus<MolusEffectFreezeBehaviour>("MolusPermaFreezePrefab", T.OnEncounterAnyCharacter, -1);
 

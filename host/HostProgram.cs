@@ -121,7 +121,7 @@ public static class HostProgram
         Button b = Find<Button>(name).Skip(n - 1).FirstOrDefault();
         if (b == null) o.WriteLine("no active button " + name + (n > 1 ? " " + n : ""));
         else if (!b.IsInteractable()) o.WriteLine("button " + name + " is not interactable");
-        else { b.onClick.Invoke(); Steps(1); }
+        else { try { b.onClick.Invoke(); } catch (Exception e) { Engine.Log(e, name + " onClick"); } Steps(1); }
     }
 
     /// <summary>Active, enabled components of type T on objects of that name, in hierarchy order.</summary>

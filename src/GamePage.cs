@@ -432,6 +432,9 @@ public class GamePage : MonoBehaviour {
                             DebugHelper.LogError("Not implemented !");
                         } else {
                             int molusManualActivationValue = 0;
+                            while (_bagPanelController.ButtonsPanel.GetChild(molusManualActivationValue).GetComponent<BagItemController>().IsEmpty) {
+                                molusManualActivationValue++;
+                            }
                             HandleMolusInput(molusManualActivationValue);
                         }
                     }

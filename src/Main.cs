@@ -123,13 +123,13 @@ public class Main : MonoBehaviourSingleton<Main>
         {
             bool modified = false;
 
-            // Levels 1 to the count that lack a result get one, created locked; e.g. a count of
+            // Levels 1 to the count that lack a result get one, created unlocked; e.g. a count of
             // 12 with 10 stored adds levels 11 and 12.
             for (int number = 1; number <= numberOfLevelsInChapter; ++number)
             {
                 if (UserDataManager.GetLevelResult(chapterNb, number) == null)
                 {
-                    UserDataManager.AddUserLevelResults(new UserLevelResult(chapterNb, number, isLocked: true));
+                    UserDataManager.AddUserLevelResults(new UserLevelResult(chapterNb, number, isLocked: false));
                     modified = true;
                 }
             }

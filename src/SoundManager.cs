@@ -123,9 +123,9 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
         MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(PickedUp);
     }
 
-    public void PlayObjectiveSound(float pitch)
+    public void PlayObjectiveSound(float delay)
     {
-        MonoBehaviourSingleton<SoundManager>.Instance.PlaySound(Objective, pitch);
+        StartCoroutine(MonoBehaviourSingleton<SoundManager>.Instance.DoPlaySoundAfterDelay(Objective, delay));
     }
 
     public void PlayWhistleSound()

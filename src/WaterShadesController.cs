@@ -3,8 +3,9 @@
  * and then while the object stays still, and a short wake each time the object's move behaviour
  * runs DoShadeEffect as it moves. Each shade grows and fades out where it appeared, in
  * ShadesContainer, which sits beside the object (under its controller) so that the shades do not
- * follow it. Disabled, it leaves no new shade (a frozen swimmer, a picked-up object). Shades are a
- * water effect: none while the quality settings turn water effects off.
+ * follow it. Disabled, it leaves no new shade (a frozen swimmer, a picked-up object), nor while its
+ * object's sprite is faded out (its pool is not shown). Shades are a water effect: none while the
+ * quality settings turn water effects off.
  */
 using System.Collections;
 using DG.Tweening;
@@ -93,7 +94,8 @@ public class WaterShadesController : MonoBehaviour
     private void CreateShade(Quaternion rotation, float duration)
     {
         GameObject prefab = ScriptableObjectsManager.PrefabLibrary.WaterCircleShade;
-        if (prefab == null || !UserDataManager.UserPreferences.AreWaterEffectsEnabled)
+        SpriteRenderer ownSprite = gameObject.GetComponentInChildren<SpriteRenderer>();
+        if (prefab == null || !UserDataManager.UserPreferences.AreWaterEffectsEnabled || (ownSprite != null && ownSprite.GetAlpha() <= 0))
         {
             return;
         }

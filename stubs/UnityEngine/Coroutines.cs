@@ -46,7 +46,7 @@ namespace UnityEngine
         readonly Stack<IEnumerator> stack = new();
         readonly List<Coroutine> waiters = new();
         object wait;
-        double until;
+        internal double until;
         int mark;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -53,7 +54,7 @@ namespace UnityEngine
             }
             foreach (var b in behaviours.ToArray())
                 if (b.started && b.live) Send(b, "Update");
-            foreach (var c in coroutines.ToArray()) c.Tick(false);
+            foreach (var c in coroutines.OrderBy(c => c.until).ToArray()) c.Tick(false); // timed waits end in time order
             AfterUpdate?.Invoke();
             foreach (var b in behaviours.ToArray())
                 if (b.live) Send(b, "OnGUI");
@@ -173,7 +174,7 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Log(e.InnerException, t.Name + "." + message); return null; }
         }
 
-        internal static void Log(Exception e, string where) => Console.Error.WriteLine($"Exception in {where}: {e}");
+        public static void Log(Exception e, string where) => Console.Error.WriteLine($"Exception in {where}: {e}");
 
         // Null public / [SerializeField] arrays, lists and [Serializable] class fields are filled empty, as
         // Unity's serializer does.

@@ -13,7 +13,7 @@ public class BoardJobsTests
     static readonly string To12 = "wait 8;" + Keys("U U U") + Next;
     static readonly string To13 = To12 + Keys("R R R R R R U") + Next;
     static readonly string To14 = To13 + Keys("L L U") + Next;
-    static readonly string To16 = To14 + Keys("U S U U U") + Next + Keys("R R R R R S R S U U U U U") + Next;
+    static readonly string To16 = To14 + Keys("U U U U") + Next + Keys("R R R R R S R S U U U U U") + Next;
 
     /// <summary>Key presses, a turn each: "U R S" is UpArrow, RightArrow, Space.</summary>
     static string Keys(string keys) => string.Concat(keys.Split(' ').Select(k => "key "
@@ -68,12 +68,13 @@ public class BoardJobsTests
     [Fact]
     public void Job07_PortalTakesTheHeroToPoolTwoAndTheCameraFollows()
     {
-        string[] s = Screens(To16 + Keys("U U U U") + "screen;key UpArrow;wait 4;screen");
+        string[] s = Screens(To16 + Keys("U U U U") + "screen;key UpArrow;wait 4;screen;wait 1.5;screen");
         Sees(s[0], "HeroPrefab/Sprite@1,5", "NPCStaticPrefab/Sprite@5,3");
         Assert.DoesNotContain("FloatingObjectPrefab", s[0]);
         Sees(s[1], "HeroPrefab/Sprite@8,1", "FloatingObjectPrefab FloatingObject@8,3");
         Assert.Contains("camera 8.5,3.5", s[1]);
         Assert.DoesNotContain("NPCStaticPrefab/Sprite", s[1]);
+        Assert.DoesNotContain("NPCBreastStrokePrefab Shades", s[1] + s[2]); // no ripple from the pool left
     }
 
     [Fact]

@@ -10,15 +10,13 @@ using Xunit;
 /// </summary>
 public class MolusJobsTests
 {
-    /// <summary>Plays a level: 1-1 as a new player, any other from level select, its chapter unlocked in the save.</summary>
+    /// <summary>Plays a level: 1-1 as a new player, any other from level select once 1-1 is won.</summary>
     static string[] Play(int chapter, int level, string script)
     {
         string data = HostRun.NewDataFolder(), start = "wait 9;";
         if (chapter > 1 || level > 1)
         {
             var user = new UserData { HasFinishedLevel1 = true, CurrentChapter = chapter };
-            for (int c = 1; c <= chapter; c++)
-                for (int l = 1; l <= 7; l++) user.UserLevelResults.Add(new UserLevelResult(c, l, false));
             using (var file = File.Create(Path.Combine(data, "UserData.bin"))) // as SaveGameHelper saves it (Binary, File)
                 new BinaryFormatter().Serialize(file, user);
             start = "wait 6;click LevelButton " + level + ";wait 9;";
@@ -64,6 +62,14 @@ public class MolusJobsTests
         Assert.True(Seen(s[1], "ImpactParticleSystem", "(3,2)") && Seen(s[1], "HeroPrefab/Sprite", "(3,2)"));
         Assert.True(Seen(s[2], "HeroPrefab/Sprite", "(3,1)"));
         Assert.False(Seen(s[2], "EffectiveMolusOnHeroImage"));
+    }
+
+    [Fact]
+    public void SpaceTakesTheBagsOneMolusFromAnySlot()
+    {
+        // 1-5: MolusHalfFreeze (1,2) goes to slot 1, MolusFreeze (3,2) to slot 2; once slot 1 is used, Space takes slot 2.
+        string[] s = Play(1, 5, "U D R R U click:MolusHalfFreeze:Button W S |");
+        Assert.True(Seen(s[0], "EffectiveMolusOnHeroImage MolusFreeze") && Seen(s[0], "BadgeText \"2\""));
     }
 
     [Theory]
@@ -122,8 +128,8 @@ public class MolusJobsTests
     [Fact]
     public void TheBoardLastsFiveTurnsThenTheHeroSwimsAgain()
     {
-        // 1-4: U picks the board, Space puts the hero on it.
-        string[] s = Play(1, 4, "U S W | D | U | D | U | D |");
+        // 1-4: the hero swims onto the board on (3,2) and is on it there.
+        string[] s = Play(1, 4, "U W | D | U | D | U | D |");
         Assert.True(Seen(s[0], "HeroOnPoolBoardPrefab/Sprite", "(3,2)") && Seen(s[0], "image Badge Badge_5"));
         Assert.True(Seen(s[4], "HeroOnPoolBoardPrefab/Sprite") && Seen(s[4], "EffectiveMolusOnHeroImage MolusSize1x2PoolBoard"));
         Assert.True(Seen(s[5], "HeroPrefab/Sprite", "(3,1)"));

@@ -15,14 +15,12 @@ public class UiJobsTests
     const string Level2 = "wait 2;click LevelButton 2;wait 8";
     const string Level21 = "wait 2;drag 1000 360 200 360;wait 2;button Use;wait 9";
 
-    /// <summary>A data folder where 1-1 is won (its objective fulfilled) and the given levels are open.</summary>
-    static string Seed(int nbObjectivesFulfiled, params string[] levels)
+    /// <summary>A data folder where 1-1 is won (its objective fulfilled): the game opens every level.</summary>
+    static string Seed()
     {
         string dir = HostRun.NewDataFolder();
-        var data = new UserData { HasFinishedLevel1 = true, NbObjectivesFulfiled = nbObjectivesFulfiled };
+        var data = new UserData { HasFinishedLevel1 = true };
         data.UserLevelResults.Add(new UserLevelResult(1, 1, false) { ObjectivesFulfilment = new[] { ObjectiveResultEnum.Fulfil } });
-        foreach (string l in levels)
-            data.UserLevelResults.Add(new UserLevelResult(l[0] - '0', l[2] - '0', false));
         Assert.True(SaveGameHelper.Save(data, SaveGameFormat.Binary, SaveGameContainer.File, Path.Combine(dir, "UserData.bin")));
         return dir;
     }
@@ -48,7 +46,7 @@ public class UiJobsTests
         Assert.Contains("slider ProgressBar", s[1]);
         Assert.StartsWith("GameScene", s[2]);
         Assert.Contains("sprite HeroPrefab/Sprite Hero_1 (2,1)", s[2]);
-        Assert.StartsWith("LevelSelectScene", Screens(HostRun.Play("wait 2;screen", Seed(0)))[0]);
+        Assert.StartsWith("LevelSelectScene", Screens(HostRun.Play("wait 2;screen", Seed()))[0]);
     }
 
     [Fact]
@@ -56,11 +54,11 @@ public class UiJobsTests
     {
         string output = HostRun.Play("wait 2;screen;key RightArrow;wait 1;screen;drag 1000 360 200 360;wait 2;screen;"
             + "drag 200 360 1000 360;wait 2;axis Move Horizontal 1;axis Move Horizontal 0;wait 1;button Use;wait 3;screen;"
-            + "key Escape;wait 3;key Escape;wait 1", Seed(0, "1-2"));
+            + "key Escape;wait 3;key Escape;wait 1", Seed());
         string[] s = Screens(output);
         Assert.Contains("text Title \"I\"", s[0]);
         Assert.Contains("button LevelButton \"1\" [Joystick Highlighted]\nimage ObjectiveIndicator ObjectiveFulfil\nbutton LevelButton \"2\"\n", s[0]);
-        Assert.Contains("button LevelButton \"7\" off a=0.40", s[0]);
+        Assert.Contains("button LevelButton \"7\"\n", s[0]);
         Assert.Contains("button LevelButton \"2\" [Joystick Highlighted]", s[1]);
         Assert.Contains("text Title \"II\"", s[2]);
         Assert.Contains("text ChapterRequirementsText \"0 / 3\"", s[2]);
@@ -71,7 +69,7 @@ public class UiJobsTests
     [Fact]
     public void Job03_PlayingALevelBuildsTheBoardAndTheHud()
     {
-        string s = Screens(HostRun.Play("wait 2;click LevelButton 1;wait 8;screen", Seed(0)))[0];
+        string s = Screens(HostRun.Play("wait 2;click LevelButton 1;wait 8;screen", Seed()))[0];
         foreach (string seen in new[] { "text LevelNumberText \"I - 1\"", "sprite GroundPrefab Terrain_01 x24 (0,0)..(5,5)",
             "sprite WaterPool1Prefab Terrain_05 x12 (1,1)..(4,3)", "sprite TiledDecoPrefab Terrain_11 (0,0)", "sprite LadderPrefab/Up Ladder (2,3)",
             "sprite HeroPrefab/Sprite Hero_1 (2,1)", "sprite HeroPrefab/TutorialArrow TutorialArrow (2,1)",
@@ -88,7 +86,7 @@ public class UiJobsTests
         Assert.Contains("text Message \"Well done!\"", s[0]);
         Assert.Contains("text LevelNumberText \"I - 2\"", s[1]);
         Assert.Contains("button LevelButton \"2\" [Joystick Highlighted]\nimage ObjectiveIndicator ObjectiveFulfil\nbutton LevelButton \"3\"\n", s[2]);
-        string last = Screens(HostRun.Play("wait 2;click LevelButton 7;wait 8;" + Repeat("key UpArrow;wait 2", 6) + ";wait 2;key Space;wait 3;screen", Seed(0, "1-7")))[0];
+        string last = Screens(HostRun.Play("wait 2;click LevelButton 7;wait 8;" + Repeat("key UpArrow;wait 2", 6) + ";wait 2;key Space;wait 3;screen", Seed()))[0];
         Assert.StartsWith("LevelSelectScene", last);
         Assert.Contains("button LevelButton \"7\" [Joystick Highlighted]\nimage ObjectiveIndicator ObjectiveFulfil", last);
     }
@@ -96,7 +94,7 @@ public class UiJobsTests
     [Fact]
     public void Job13_ObjectivesPanelHidesTheHudAndGivesItBack()
     {
-        string[] s = Screens(HostRun.Play(Level2 + ";key O;wait 2;screen;click CloseObjectivesButton;wait 3;screen", Seed(0, "1-2")));
+        string[] s = Screens(HostRun.Play(Level2 + ";key O;wait 2;screen;click CloseObjectivesButton;wait 3;screen", Seed()));
         Assert.Contains("text Title \"Objectives\"\nimage TypeImage ObjectiveDontUse\nimage ItemsPanel/- MolusPermaFreeze\nimage ResultImage ObjectiveNotFulfiled", s[0]);
         Assert.Contains("button ObjectivesButton a=0.00", s[0]);
         Assert.DoesNotContain("Objectives\"", s[1]);
@@ -105,11 +103,19 @@ public class UiJobsTests
     }
 
     [Fact]
+    public void EachObjectiveSoundsInTurn()
+    {
+        // 1-5 has three objectives: a sound each, 0.3 s apart, at the usual pitch.
+        string[] s = Screens(HostRun.Play("wait 2;click LevelButton 5;wait 8;key O;wait 0.4;screen;wait 0.3;screen", Seed()));
+        Assert.All(s, x => Assert.Contains("sound FX Objective 1\nsound FX Objective 1", x));
+    }
+
+    [Fact]
     public void Job14_InGameMenuOpensClosesRestartsAndLeaves()
     {
         string[] s = Screens(HostRun.Play(Level2 + ";click MenuButton;wait 1;screen;wait 6;screen;key RightArrow;wait 2;"
             + "click MenuButton;wait 1;click RestartButton;wait 9;screen;key RightArrow;wait 2;key R;wait 9;screen;key L;wait 3;screen;"
-            + "click LevelButton 2;wait 8;key Escape;wait 3;screen", Seed(0, "1-2")));
+            + "click LevelButton 2;wait 8;key Escape;wait 3;screen", Seed()));
         Assert.Contains("button MenuButton \"<\"\nbutton RestartButton\nbutton LevelSelectButton\nbutton SettingsButton\n", s[0]);
         Assert.Contains("button MenuButton \">\"\nbutton RestartButton off a=0.00", s[1]);
         Assert.Contains("sprite HeroPrefab/Sprite Hero_1 (1,1)", s[2]);
@@ -121,7 +127,7 @@ public class UiJobsTests
     [Fact]
     public void Job15_SettingsSlidersShowChangeAndSaveTheVolumes()
     {
-        string dir = Seed(0, "1-2");
+        string dir = Seed();
         string first = Screens(HostRun.Play("wait 2;click SettingsButton;wait 1;screen;slider MusicVolumeSlider 0.3;screen;click CloseSettingsButton;wait 1", dir))[1];
         Assert.Contains("slider MusicVolumeSlider 0.30\nslider AmbienceVolumeSlider 1.00", first);
         Assert.Contains("sound Music Music 0.3 loop", first);
@@ -133,7 +139,7 @@ public class UiJobsTests
     [Fact]
     public void Job16_AboutPanelShowsTheVersion()
     {
-        Assert.Contains("text VersionText \"Version 2.2.4\"", HostRun.Play("wait 2;click AboutButton;wait 1;screen", Seed(0)));
+        Assert.Contains("text VersionText \"Version 2.2.4\"", HostRun.Play("wait 2;click AboutButton;wait 1;screen", Seed()));
     }
 
     [Fact]
@@ -150,7 +156,7 @@ public class UiJobsTests
     [Fact]
     public void Job18_QualityLevelIsRaisedAndEffectsFollowIt()
     {
-        string low = Seed(0, "1-2"), tried = Seed(0, "1-2");
+        string low = Seed(), tried = Seed();
         SeedQuality(low, 2, 5);
         SeedQuality(tried, 4, 0);
         string lowGame = Screens(HostRun.Play(Level2 + ";screen", low))[0];
@@ -178,14 +184,14 @@ public class UiJobsTests
     [Fact]
     public void Job21_WindBurstsWithItsSoundOnTheRiver()
     {
-        string[] s = Screens(HostRun.Play(Level21 + ";" + Repeat("wait 0.5;screen", 480), Seed(6, "2-1", "3-1")));
+        string[] s = Screens(HostRun.Play(Level21 + ";" + Repeat("wait 0.5;screen", 480), Seed()));
         Assert.Contains(s, x => x.Contains("particles WindParticles") && x.Contains("sound FX Wind"));
     }
 
     [Fact]
     public void Job22_VisualEffectsShowOnTheRiver()
     {
-        string s = Screens(HostRun.Play(Level21 + ";key RightArrow;wait 2;screen", Seed(6, "2-1", "3-1")))[0];
+        string s = Screens(HostRun.Play(Level21 + ";key RightArrow;wait 2;screen", Seed()))[0];
         foreach (string seen in new[] { "camera 6,4.5 size 3.38 vignette", "particles Fire (10,5)", "particles Smoke (10,5)", "[Wind]", "[SoftWind]",
             "r=270 (2,5)", "sprite HeroPrefab/Underwater Hero_Underwater", "[Underwater]",
             "[ShadowOnWater]", "sprite Shadow Terrain_12 a=0.30 (0,0)", "label \"Beta Build v2.2.4\"", "FPS - Q5\"" })
@@ -195,7 +201,7 @@ public class UiJobsTests
     [Fact]
     public void Job24_BoardSnapshotIsKeptHiddenAndPutBack()
     {
-        string[] s = Screens(HostRun.Play(Level2 + ";click SaveStateButton;screen;key RightArrow;wait 3;screen;click RestoreStateButton;wait 1;screen", Seed(0, "1-2")));
+        string[] s = Screens(HostRun.Play(Level2 + ";click SaveStateButton;screen;key RightArrow;wait 3;screen;click RestoreStateButton;wait 1;screen", Seed()));
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_1 r=180 (2,6)\n", s[0]);
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_2 r=180 (2,5)\n", s[1]);
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_1 r=180 (2,6)\n", s[2]);
