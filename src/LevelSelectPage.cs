@@ -372,7 +372,7 @@ public class LevelSelectPage : MonoBehaviour
 			delayToShow += 0.05f;
 		}
 
-		_currentlySelectedIndex = UserDataManager.CurrentLevel - 1;
+		_currentlySelectedIndex = Math.Min(UserDataManager.CurrentLevel, _nbLevelsInChapter) - 1;
 		if (_currentlySelectedIndex < 0)
 			_currentlySelectedIndex = 0;
 		HighlightCurrentlySelectedLevel();

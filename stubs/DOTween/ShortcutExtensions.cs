@@ -114,11 +114,13 @@ namespace DG.Tweening
         public static Tweener DOFade(this CanvasGroup g, float endValue, float duration) =>
             To(g, duration, () => { float s = g.alpha; return k => g.alpha = Lerp(s, endValue, k); });
 
-        // Adds its change since the last frame to the colour, so it blends with other colour tweens.
-        public static Tweener DOBlendableColor(this SpriteRenderer r, Color end, float duration) =>
-            To(r, duration, () =>
+        // Adds its change since the last frame to the colour, so it blends with other colour tweens; the
+        // whole change (end less the colour now) is taken when the tween is made, as DOTween does.
+        public static Tweener DOBlendableColor(this SpriteRenderer r, Color end, float duration)
+        {
+            Color s = r.color;
+            return To(r, duration, () =>
             {
-                Color s = r.color;
                 float last = 0;
                 return k =>
                 {
@@ -128,6 +130,7 @@ namespace DG.Tweening
                     r.color = new Color(c.r + (end.r - s.r) * d, c.g + (end.g - s.g) * d, c.b + (end.b - s.b) * d, c.a + (end.a - s.a) * d);
                 };
             });
+        }
 
         public static Tweener DOOrthoSize(this Camera c, float end, float duration) =>
             To(c, duration, () => { float s = c.orthographicSize; return k => c.orthographicSize = Lerp(s, end, k); });

@@ -67,6 +67,14 @@ public class UiJobsTests
     }
 
     [Fact]
+    public void ASwipeFromALaterLevelToAShorterChapterPlaysItsLevel()
+    {
+        // Back from 1-3, chapter II (one level) highlights its level 1 and Use plays it.
+        string s = HostRun.Play("wait 2;click LevelButton 3;wait 9;key L;wait 4;drag 1000 360 200 360;wait 2;button Use;wait 9;screen", Seed());
+        Assert.Contains("text LevelNumberText \"II - 1\"", s);
+    }
+
+    [Fact]
     public void Job03_PlayingALevelBuildsTheBoardAndTheHud()
     {
         string s = Screens(HostRun.Play("wait 2;click LevelButton 1;wait 8;screen", Seed()))[0];
