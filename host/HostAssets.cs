@@ -261,7 +261,9 @@ public static class HostAssets
         // both get out of the pool at its edge.
         Swimmer<MoveableNPCPlungerBehaviour, PathFindingBaseBehaviour>("NPCPlungerPrefab", 1, 1, 1, 3, F.Force);
         Swimmer<MoveableNPCBomberBoyBehaviour, PathFindingBaseBehaviour>("NPCBomberBoyPrefab", 1, 1, 1, 2, F.Force);
-        Receiver(Npc("NPCStaticPrefab", 1, 1, 0, 2, true));
+        GameObject still = Npc("NPCStaticPrefab", 1, 1, 0, 2, true);
+        Receiver(still);
+        Shades(still, 0f); // no ripple, frozen or not (a freeze turns on the shades it finds, adding them if missing)
 
         // Emitters: they wait SkipXTurns, emit, and start again once what they emitted has gone.
         Emitter<EmitterBaseBehaviour>("EmitterRicochetManPrefab", Library.MomoRicochetStonePrefab);

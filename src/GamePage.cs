@@ -439,7 +439,7 @@ public class GamePage : MonoBehaviour {
                         }
                     }
                 }
-            } else {
+            } else if (_boardInputMode == BoardInputModeEnum.ListenToTarget) {
                 if (_player.GetButtonDown("Use") || Input.GetKeyUp(KeyCode.Space)) {
                     HandleTargetInput(_currentTargetInputCoords);
                 }

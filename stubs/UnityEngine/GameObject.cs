@@ -22,7 +22,7 @@ namespace UnityEngine
             if (!asset) Engine.objects.Add(this);
         }
 
-        public Transform transform => tr;
+        public Transform transform => destroyed ? throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.") : tr;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => _active;

@@ -8,6 +8,12 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    // Thrown when a destroyed object is used, as Unity does.
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+
     public class Object
     {
         string _name = "";

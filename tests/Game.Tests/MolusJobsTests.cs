@@ -112,8 +112,9 @@ public class MolusJobsTests
     public void TheWaterGunsChargesGoOneAThrowAndEachAimStartsFromTheHero()
     {
         // 3-1: WaterGun (3 charges) from (4,2) on the static NPC (5,2); from (3,2) on the empty tile (4,2);
-        // from (4,2) on nothing; then Space no longer takes it out and its slot cannot be clicked.
-        string[] s = Play(3, 1, "R R R | S r key:Space wait:0.8 | W L S r | key:Space wait:0.8 | W R S key:Space w | W L S |");
+        // from (4,2) on nothing; then Space no longer takes it out and its slot cannot be clicked. Space once a
+        // molus is used in a turn leaves the moves open.
+        string[] s = Play(3, 1, "R R R | S r key:Space wait:0.8 | W key:Space W L S r | key:Space wait:0.8 | W R S key:Space w | W L S |");
         Assert.True(Seen(s[0], "BadgeText \"3\""));
         Assert.True(Seen(s[1], "BadgeText \"2\"") && Seen(s[1], "ImpactParticleSystem", "(5,2)"));
         Assert.True(Seen(s[2], "WaterSelectable", "(4,2)"));
