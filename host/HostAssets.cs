@@ -105,7 +105,7 @@ public static class HostAssets
     {
         bool music = name == "Music", ambience = name.StartsWith("Ambience");
         float length = music ? 120f : ambience ? 60f : name.StartsWith("Random") ? 4f : name == "Whistle" ? 2f : 1f;
-        var clip = new DeAudioClipData(music ? DeAudioGroupId.Music : ambience ? DeAudioGroupId.Ambient : DeAudioGroupId.FX, music || ambience);
+        var clip = new DeAudioClipData(music ? DeAudioGroupId.Music : ambience ? DeAudioGroupId.Ambient : DeAudioGroupId.FX, music || ambience || name == "Campfire");
         clip.clip = AudioClip.Create(name, (int)(length * 44100), 1, 44100, false);
         return new Sound { Clip = clip };
     }

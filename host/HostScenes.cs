@@ -88,7 +88,7 @@ public static class HostScenes
 
     static void Game()
     {
-        GameObject gc = Common(out AchievementsManager am, out _);
+        GameObject gc = Common(out AchievementsManager am, out Camera camera);
 
         GameObject zone = Root("GameZone");
         GameObject pageGo = Root("GamePage");
@@ -109,7 +109,8 @@ public static class HostScenes
         page.InputManagerPrefab = _inputManager;
 
         view.GameZone = zone;
-        view.Background = SpriteGo("Background", zone, "Background", -100);
+        view.Background = SpriteGo("Background", camera.gameObject, "Background", -100); // follows the camera, which scales it
+        view.Background.transform.localPosition = new Vector3(0, 0, 10);
         view.WaterLayer = Go("WaterLayer", zone);
         view.LevelLayer = Go("LevelLayer", zone);
         view.PoolLayer = Go("PoolLayer", zone);
