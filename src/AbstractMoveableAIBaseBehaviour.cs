@@ -42,6 +42,9 @@ public abstract class AbstractMoveableAIBaseBehaviour : AbstractMoveableBaseBeha
         if (IsPoolAware && _pathFindingBehaviour == null)
         {
             if (_onOutOfPool == PathFindingOnObstacleEnum.AttemptNewDirection
+                || (!IgnoreGroundType && (_onRaisedGround == PathFindingOnObstacleEnum.AttemptNewDirection
+                    || _onWildWaterGround == PathFindingOnObstacleEnum.AttemptNewDirection
+                    || _onWaterFloorGround == PathFindingOnObstacleEnum.AttemptNewDirection))
                 || _onLines == PathFindingOnObstacleEnum.AttemptNewDirection
                 || _onStaticCharacters == PathFindingOnObstacleEnum.AttemptNewDirection
                 || _onStaticFloatingObjects == PathFindingOnObstacleEnum.AttemptNewDirection)

@@ -12,9 +12,11 @@ public class AnimationWinController : MonoBehaviour
 
     public Vector3 AutoMove = new Vector3(10, 10, 0);
 
+    private IEnumerator _cycleUpdate;
+
     private void OnEnable()
     {
-        StartCoroutine(CycleUpdate());
+        StartCoroutine(_cycleUpdate = CycleUpdate());
 
         transform.DOBlendableLocalMoveBy(new Vector3(AutoMove.x, 0, 0), 0.9f).SetEase(Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
         transform.DOBlendableLocalMoveBy(new Vector3(0, AutoMove.y, 0), 1.1f).SetEase(Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo);
@@ -22,7 +24,8 @@ public class AnimationWinController : MonoBehaviour
 
     private void OnDisable()
     {
-        StopCoroutine(CycleUpdate());
+        StopCoroutine(_cycleUpdate);
+        transform.DOKill();
     }
 
     private IEnumerator CycleUpdate()

@@ -92,15 +92,16 @@ public static class AssetBundlesManager {
         return path;
     }
 
-    public static bool HasLoadedBundle(string bundleName)
+    // useVariant as the bundle was loaded with
+    public static bool HasLoadedBundle(string bundleName, bool useVariant = true)
     {
-        string actualBundleName = bundleName + "." + GetVariant();
+        string actualBundleName = useVariant ? bundleName + "." + GetVariant() : bundleName;
 
         return _bundles != null && _bundles.ContainsKey(actualBundleName);
     }
     
-    // Get an asset bundle
-    public static AssetBundle Get(string bundleName)
+    // Get an asset bundle, useVariant as it was loaded with
+    public static AssetBundle Get(string bundleName, bool useVariant = true)
     {
         if (_bundles == null)
         {
@@ -108,7 +109,7 @@ public static class AssetBundlesManager {
             Init();
         }
 
-        string actualBundleName = bundleName + "." + GetVariant();
+        string actualBundleName = useVariant ? bundleName + "." + GetVariant() : bundleName;
         
         if (!_bundles.ContainsKey(actualBundleName))
         {
@@ -135,10 +136,13 @@ public static class AssetBundlesManager {
             case RuntimePlatform.WebGLPlayer:
                 return "WebGL";
             case RuntimePlatform.WindowsPlayer:
+            case RuntimePlatform.WindowsEditor:
                 return "Windows";
             case RuntimePlatform.OSXPlayer:
+            case RuntimePlatform.OSXEditor:
                 return "Mac";
             case RuntimePlatform.LinuxPlayer:
+            case RuntimePlatform.LinuxEditor:
                 return "Linux";
             case RuntimePlatform.WSAPlayerX86:
             case RuntimePlatform.WSAPlayerX64:

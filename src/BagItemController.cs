@@ -51,6 +51,7 @@ public class BagItemController : MonoBehaviour
     public void Setup(Sprite sprite, int activationNb)
     {
         MolusImage.sprite = sprite;
+        MolusImage.transform.DOKill();
         MolusImage.transform.DOScale(1, 0.2f).SetEase(Ease.OutCirc);
         UpdateBadge(activationNb);
         _button.interactable = true;

@@ -41,6 +41,7 @@ public class EquipmentController : MonoBehaviour
             {
                 DebugHelper.LogError("Missing images in badge ?");
                 BadgeImage.sprite = ScriptableObjectsManager.Badges.Sprites[ScriptableObjectsManager.Badges.Sprites.Length - 1];
+                BadgeImage.DOFade(1, 0.2f);
             }
             else
             {

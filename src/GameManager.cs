@@ -293,7 +293,13 @@ public class GameManager : MonoBehaviour
                 {
                     currentResult.ObjectivesFulfilment = new ObjectiveResultEnum[Level.Objectives.Count];
                 }
-                for (int i = currentResult.ObjectivesFulfilment.Length; i < NbObjectivesInLevel - 1; i++)
+                // A result kept from fewer objectives grows to the level's count, the new ones not fulfilled.
+                int nbStoredResults = currentResult.ObjectivesFulfilment.Length;
+                if (nbStoredResults < NbObjectivesInLevel)
+                {
+                    Array.Resize(ref currentResult.ObjectivesFulfilment, NbObjectivesInLevel);
+                }
+                for (int i = nbStoredResults; i < NbObjectivesInLevel; i++)
                 {
                     currentResult.ObjectivesFulfilment[i] = ObjectiveResultEnum.NotFulfil;
                 }
@@ -2133,6 +2139,7 @@ public class GameManager : MonoBehaviour
 
             GameObject restoreGO = GameObject.Instantiate(_savedPoolLayerGO, parentTransform) as GameObject;
             restoreGO.name = "RESTORED";
+            _gameView.PoolLayer = restoreGO;
             restoreGO.SetActive(true);
             restoreGO.SetLayer(LayerMask.LayerToName(0));
 

@@ -149,7 +149,7 @@ public abstract class GenericTiledItemController<T> : MonoBehaviour where T : Ti
     protected virtual void RefreshScaleAndFlip() {
         if (_itemGameObject != null) {
 			Vector3 localScale = _itemGameObject.transform.localScale;
-			_itemGameObject.transform.localScale = new Vector3((Item.IsFlipped? (-localScale.x) : (localScale.x)), localScale.y, localScale.z);
+			_itemGameObject.transform.localScale = new Vector3((Item.IsFlipped? (-Mathf.Abs(localScale.x)) : (Mathf.Abs(localScale.x))), localScale.y, localScale.z);
         }
     }
 

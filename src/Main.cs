@@ -89,8 +89,8 @@ public class Main : MonoBehaviourSingleton<Main>
 
     public IEnumerator DoWaitSetNumberOfLevelsInChapter(int chapterNb)
     {
-        // This stays 0 when the count is already known, so the loop below then adds no results.
-        int numberOfLevelsInChapter = 0;
+        // The count already known, else the one read from the file below; the loop below adds the results missing up to it.
+        int numberOfLevelsInChapter = UserDataManager.GetNumberOfLevelsInChapter(chapterNb);
 
         // If we don't know how much levels are in this chapter, load it from file
         if (UserDataManager.GetNumberOfLevelsInChapter(chapterNb) <= 0)
@@ -110,6 +110,7 @@ public class Main : MonoBehaviourSingleton<Main>
             {
                 content = www.text;
             }
+            www.Dispose();
 
             // Convert.ToInt32(null) returns 0, so a read error stores a count of 0; text that is
             // not a number throws FormatException.

@@ -138,8 +138,9 @@ public class MolusBaseBehaviour : MonoBehaviour {
         // Every target's coroutine is started in this first loop before any of them is awaited, so
         // all targets receive the item at the same time. The second loop then finishes only after
         // the longest of them has ended.
+        // A null list is an empty tile, as for the throw: no target receives the item.
         List<YieldInstruction> coroutinesToWait = new List<YieldInstruction>();
-        foreach(NPCController pcc in targets)
+        foreach(NPCController pcc in targets ?? new List<NPCController>())
         {
             coroutinesToWait.Add(StartCoroutine(pcc.DoWaitReceiveMolus(this, targetsAreMoving)));            
         }

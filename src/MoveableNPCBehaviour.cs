@@ -177,10 +177,12 @@ public class MoveableNPCBehaviour : AbstractMoveableAIBaseBehaviour
         this.MoveableController.GlobalTransform.DOKill();
 
         Vector3 startPos = this.transform.position;
+        // The moves are local, as the tile positions are.
+        Vector3 startLocalPos = this.MoveableController.GlobalTransform.localPosition;
          
         float moveDuration = ScriptableObjectsManager.Settings.AnimationBounceBackMoveDuration;
         Vector3 destPos = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(this.MoveableController.Item.Width, this.MoveableController.Item.Height, this.MoveableController.ForseenCoordinates, this.MoveableController.ForseenDirection);
-        Vector3 middlePos = this.MoveableController.GlobalTransform.position + (destPos - this.MoveableController.GlobalTransform.position) * 0.25f;
+        Vector3 middlePos = startLocalPos + (destPos - startLocalPos) * 0.25f;
         Tween moveTween = this.MoveableController.GlobalTransform.DOLocalMove(middlePos, moveDuration).SetEase(Ease.InOutExpo);
          
         float bumpDuration = ScriptableObjectsManager.Settings.AnimationBounceBackScaleDuration;
@@ -189,7 +191,7 @@ public class MoveableNPCBehaviour : AbstractMoveableAIBaseBehaviour
         this.MoveableController.SpritesTransform.DOScale(scale, bumpDuration / 2f).SetLoops(2, LoopType.Yoyo).SetDelay(moveDuration / 2f);
          
         gameView.SoundManager.PlayNPCHitSound(2.5f);
-        Tween moveBackTween = this.MoveableController.GlobalTransform.DOLocalMove(startPos, moveDuration).SetEase(Ease.InOutExpo).SetDelay(moveDuration + bumpDuration).SetEase(Ease.OutExpo);
+        Tween moveBackTween = this.MoveableController.GlobalTransform.DOLocalMove(startLocalPos, moveDuration).SetEase(Ease.InOutExpo).SetDelay(moveDuration + bumpDuration).SetEase(Ease.OutExpo);
         yield return moveBackTween.WaitForCompletion();
 
         StartCoroutine(DoApplySortingOrderOffset(moveDuration * ScriptableObjectsManager.Settings.SortingOrderChangeTimingComparedToDuration));

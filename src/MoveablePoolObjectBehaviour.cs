@@ -116,10 +116,12 @@ public class MoveablePoolObjectBehaviour : AbstractMoveableAIBaseBehaviour {
         MoveableController.GlobalTransform.DOKill();
 
         Vector3 startPos = transform.position;
+        // The moves are local, as the tile positions are.
+        Vector3 startLocalPos = MoveableController.GlobalTransform.localPosition;
         float duration = ScriptableObjectsManager.Settings.AnimationBounceBackMoveDuration;
 
         Vector3 destPos = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(MoveableController.Item.Width, MoveableController.Item.Height, MoveableController.ForseenCoordinates, MoveableController.ForseenDirection);
-        Vector3 middlePos = MoveableController.GlobalTransform.position + (destPos - MoveableController.GlobalTransform.position) * 0.25f;
+        Vector3 middlePos = startLocalPos + (destPos - startLocalPos) * 0.25f;
 
         MoveableController.GlobalTransform.DOLocalMove(middlePos, duration).SetEase(Ease.InOutExpo);
 
@@ -130,7 +132,7 @@ public class MoveablePoolObjectBehaviour : AbstractMoveableAIBaseBehaviour {
 
         gameView.SoundManager.PlayNPCHitSound(2.5f);
 
-        Tween moveBackTween = MoveableController.GlobalTransform.DOLocalMove(startPos, duration).SetEase(Ease.InOutExpo).SetDelay(duration + bumpDuration).SetEase(Ease.OutExpo);
+        Tween moveBackTween = MoveableController.GlobalTransform.DOLocalMove(startLocalPos, duration).SetEase(Ease.InOutExpo).SetDelay(duration + bumpDuration).SetEase(Ease.OutExpo);
 
         yield return moveBackTween.WaitForCompletion();
 

@@ -111,6 +111,7 @@ public class MultipleSpritesController : MonoBehaviour {
 			if (_runningCalls.Count == 0) {
 				int nbSpritesPlayed = 0;
 				int currentTestSpriteIndex = _currentIndex;
+				float previousSpritesDelay = 0f;	//!< each sprite waits for the ones before it
 				while (nbSpritesPlayed < nbSpritesToPlay) {
 					currentTestSpriteIndex++;
 					if (currentTestSpriteIndex >= Data.Length) {
@@ -123,7 +124,8 @@ public class MultipleSpritesController : MonoBehaviour {
 					//!< Start a coroutine
 					_currentCallIndex++;
 					_runningCalls.Add (_currentCallIndex);
-					StartCoroutine(DoWaitGoToSpriteIndex(_currentCallIndex, currentTestSpriteIndex, delayMultiplicator));
+					StartCoroutine(DoWaitGoToSpriteIndex(_currentCallIndex, currentTestSpriteIndex, delayMultiplicator, previousSpritesDelay));
+					previousSpritesDelay += Data[currentTestSpriteIndex].Delay * delayMultiplicator;
 					nbSpritesPlayed++;
 				}
 			} else {
@@ -145,9 +147,10 @@ public class MultipleSpritesController : MonoBehaviour {
     /// </summary>
     /// <returns>The wait to change sprite.</returns>
     /// <param name="index">Index.</param>
-    private IEnumerator DoWaitGoToSpriteIndex(int callID, int index, float delayMultiplicator = 1f) {
+    /// <param name="previousSpritesDelay">Delay of the sprites played before this one in a sequence.</param>
+    private IEnumerator DoWaitGoToSpriteIndex(int callID, int index, float delayMultiplicator = 1f, float previousSpritesDelay = 0f) {
         if (Data.Length > 0) {
-			float delay = Data[index].Delay * delayMultiplicator;
+			float delay = previousSpritesDelay + Data[index].Delay * delayMultiplicator;
 			yield return new WaitForSeconds(delay);
 
 			if (_runningCalls.Contains(callID)) {

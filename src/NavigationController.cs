@@ -56,11 +56,13 @@ public class NavigationController : MonoBehaviour
         if (GamePage != null)
         {
             GamePage.OnEndTransitionEvent -= GamePage_OnEndTransitionEvent;
+            GamePage.OnEndTransitionEvent -= PlayLevel_OnEndTransitionEvent;
         }
 
         if (InfoPanel != null)
         {
             InfoPanel.OnEndTransitionEvent -= InfoPanel_OnEndTransitionEvent;
+            InfoPanel.OnEndTransitionEvent -= PlayLevel_OnEndTransitionEvent;
         }
     }
 
@@ -144,8 +146,8 @@ public class NavigationController : MonoBehaviour
 
         if (GamePage != null)
         {
-            // Each handler detaches only itself, and each loads the level select scene when its
-            // page ends its transition.
+            // Both handlers are subscribed; each detaches both, so only the first page to end its
+            // transition loads the level select scene.
             GamePage.OnEndTransitionEvent += GamePage_OnEndTransitionEvent;
         }
 
@@ -159,6 +161,11 @@ public class NavigationController : MonoBehaviour
     {
         GamePage.OnEndTransitionEvent -= GamePage_OnEndTransitionEvent;
 
+        if (InfoPanel != null)
+        {
+            InfoPanel.OnEndTransitionEvent -= InfoPanel_OnEndTransitionEvent;
+        }
+
         System.GC.Collect();
 
         ApplicationHelper.LoadScene(LevelSelectSceneName);
@@ -167,6 +174,11 @@ public class NavigationController : MonoBehaviour
     private void InfoPanel_OnEndTransitionEvent(object sender, EventArgs e)
     {
         InfoPanel.OnEndTransitionEvent -= InfoPanel_OnEndTransitionEvent;
+
+        if (GamePage != null)
+        {
+            GamePage.OnEndTransitionEvent -= GamePage_OnEndTransitionEvent;
+        }
 
         ApplicationHelper.LoadScene(LevelSelectSceneName);
     }
@@ -226,11 +238,12 @@ public class NavigationController : MonoBehaviour
                 panelCanvasGroup.DOFade(0, AnimationDuration);
             }
 
-            // The callback reads _currentPanel when the tween finishes, so it acts on whichever
-            // panel is current at that moment.
+            // The callback acts on the panel being hidden, and only while it is still the current
+            // one: a panel displayed in the meantime stays.
+            GameObject hiddenPanel = _currentPanel;
             _currentPanel.transform.DOScale(0.9f, AnimationDuration).OnComplete(() =>
             {
-                if (_currentPanel != null)
+                if (_currentPanel != null && _currentPanel == hiddenPanel)
                 {
                     _currentPanel.SetActive(false);
 

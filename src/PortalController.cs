@@ -41,6 +41,7 @@ public class PortalController : GenericTiledItemController<Portal> {
 
 			SpriteRenderer sprite = _arrow.SafeGetComponent<SpriteRenderer>(true);
 			if(sprite != null) {
+				sprite.DOKill();
 				sprite.SetAlpha(_arrowAlphaWhenDisabled);
 				_animator.enabled = true;
 				sprite.DOFade(1f, 0.5f);

@@ -81,6 +81,8 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
 
     private static bool _isPlayingAmbience;
 
+    private IEnumerator _randomSoundsLoop;
+
 
     void Awake()
     {
@@ -263,7 +265,10 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
         MonoBehaviourSingleton<SoundManager>.Instance.FadeInMusic();
         MonoBehaviourSingleton<SoundManager>.Instance.FadeOutAmbience();
 
-        StopCoroutine(MonoBehaviourSingleton<SoundManager>.Instance.PlayRandomSounds());
+        if (_randomSoundsLoop != null)
+        {
+            StopCoroutine(_randomSoundsLoop);
+        }
     }
 
     public void SwitchToAmbience()
@@ -278,7 +283,7 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
         }
 
         _isPlayingAmbience = true;
-        StartCoroutine(MonoBehaviourSingleton<SoundManager>.Instance.PlayRandomSounds());
+        StartCoroutine(_randomSoundsLoop = MonoBehaviourSingleton<SoundManager>.Instance.PlayRandomSounds());
     }
 
     public void PlayMusic()
@@ -388,7 +393,7 @@ public class SoundManager : MonoBehaviourSingleton<SoundManager>
 
     public void FadeOutMusic()
     {
-        DeAudioManager.FadeOut(DeAudioGroupId.Music, 3.5f, true, FadeBehaviour.Stop);
+        DeAudioManager.FadeOut(DeAudioGroupId.Music, 3.5f, true, FadeBehaviour.Pause);
     }
 
     public void FadeOutAmbience()

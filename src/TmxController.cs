@@ -161,6 +161,8 @@ public class TmxController : MonoBehaviourSingleton<TmxController>
 	public IEnumerator LoadCurrentTmxMap()
 	{
 		_level = null;
+		// A level file that can't be read leaves no map, so the previous level is never built again as this one.
+		_tmxMap = null;
 		XDocument xDoc = null;
 		string filename = UserDataManager.CurrentChapter.ToString("000") + "_"
 		                  + UserDataManager.CurrentLevel.ToString("000") + ".tmx.xml";
@@ -174,6 +176,7 @@ public class TmxController : MonoBehaviourSingleton<TmxController>
 			DebugHelper.LogError("Can't read " + filepath + " : " + www.error);
 		else
 			xml = www.text;
+		www.Dispose();
 
 		if (xml != null)
 			xDoc = XDocument.Parse(xml);
@@ -668,6 +671,8 @@ public class TmxController : MonoBehaviourSingleton<TmxController>
 				case "Deco":
 				case "DecoShadow":
 				case "DecoWind":
+				case "DecoSoftWind":
+				case "ShadowOnWater":
 					string key = "Tiled" + props["Prefab"];
 					tiledItem.Entity = new Entity(_prefabNameToEntityDictionary[key].GameObject, _prefabNameToEntityDictionary[key].EntityType);
 

@@ -34,6 +34,7 @@ public class UnderWaterSpriteEffect : MonoBehaviour
 
     // Private attributes
     private SpriteRenderer _spriteRenderer = null;
+    private IEnumerator _cycleEffect = null;
 
     /// <summary>
     /// Absolute local X targets: the sprite goes to -MoveX and then to +MoveX, so it swings around
@@ -85,12 +86,26 @@ public class UnderWaterSpriteEffect : MonoBehaviour
         // renderer.
         _spriteRenderer = gameObject.SafeGetComponent<SpriteRenderer>();
 
-        StartCoroutine(CycleEffect());
+        StartCoroutine(_cycleEffect = CycleEffect());
+    }
+
+    // Start runs once: once it has run, each enable starts the cycle again, in place of the one a
+    // disable ended or is about to end.
+    private void OnEnable()
+    {
+        if (_spriteRenderer != null)
+        {
+            StopCoroutine(_cycleEffect);
+            StartCoroutine(_cycleEffect = CycleEffect());
+        }
     }
 
     private void OnDestroy()
     {
-        StopCoroutine(CycleEffect());
+        if (_cycleEffect != null)
+        {
+            StopCoroutine(_cycleEffect);
+        }
     }
 
     // =================================================================================

@@ -15,6 +15,7 @@ public class WeatherManager : MonoBehaviour {
     public ParticleSystem WindParticleSystem;
     public ParticleSystem SandParticleSystem;
     SoundManager _soundManager;
+    System.Collections.IEnumerator _cycleEffect;
 
     /// <summary>
     /// This is the pause after each roll, and the first roll comes after half of it, so with the
@@ -53,11 +54,12 @@ public class WeatherManager : MonoBehaviour {
         _soundManager = go.SafeGetComponent<SoundManager>(true);
 
         // Start
-        StartCoroutine(CycleEffect());
+        StartCoroutine(_cycleEffect = CycleEffect());
     }
 
     void OnDestroy() {
-        StopCoroutine(CycleEffect());
+        if (_cycleEffect != null)
+            StopCoroutine(_cycleEffect);
     }
 
     #endregion

@@ -156,6 +156,16 @@ namespace DG.Tweening
         }
     }
 
+    // What the game calls on a tween itself.
+    public static class TweenExtensions
+    {
+        public static void Kill(this Tween t, bool complete = false)
+        {
+            if (complete && t.loops >= 0) t.Goto(t.Span, true);
+            t.active = false;
+        }
+    }
+
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }

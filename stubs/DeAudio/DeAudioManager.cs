@@ -52,11 +52,8 @@ namespace DG.DeAudio
 
         public static void Stop() => sources.Clear();
 
-        // A stopped source stays in its group, rewound, so that Resume plays it again.
-        public static void Stop(DeAudioGroupId group)
-        {
-            foreach (Source s in sources) if (s.group == group) { s.paused = true; s.time = 0; }
-        }
+        // A stopped source leaves its group: Resume only plays paused ones again.
+        public static void Stop(DeAudioGroupId group) => sources.RemoveAll(s => s.group == group);
 
         // Resumes the group's paused sources; a volume of 0 or more also becomes the group's volume.
         public static void Resume(DeAudioGroupId group, float volume)

@@ -8,7 +8,7 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer,
-        WSAPlayerX86, WSAPlayerX64, WSAPlayerARM, TizenPlayer, tvOS
+        WSAPlayerX86, WSAPlayerX64, WSAPlayerARM, TizenPlayer, tvOS, OSXEditor, WindowsEditor, LinuxEditor
     }
 
     public static class Application

@@ -1,11 +1,12 @@
 // Stand-in for Unity's engine (UnityEngine.WWW): reads a local path or file:// address at once;
-// `error` is set when the file is missing. Yielding it resumes the next frame.
+// `error` is set when the file is missing. Yielding it resumes the next frame. It holds no native
+// handle, so Dispose has nothing to free.
 using System;
 using System.IO;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         public string text { get; } = "";
         public string error { get; }
@@ -17,5 +18,7 @@ namespace UnityEngine
             try { text = File.ReadAllText(path); }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) { error = e.Message; }
         }
+
+        public void Dispose() { }
     }
 }

@@ -47,11 +47,12 @@ public class BoardJobsTests
     [Fact]
     public void Job05_BomberBoyWavesTravelAndThePlungerDives()
     {
-        string[] s = Screens(To13 + "screen;" + Keys("L") + "screen;" + Keys("R") + "screen");
+        string[] s = Screens(To13 + "screen;" + Keys("L") + "screen;key RightArrow;wait 0.65;screen;wait 2;screen");
         Sees(s[0], "NPCPlungerPrefab/Badge@0,6");
         Sees(s[1], "NPCBomberBoyPrefab/Sprite@2,3", "MomoBomberBoyWave@2,3");
         Assert.DoesNotContain("NPCBomberBoyPrefab/Badge", s[1]);
-        Sees(s[2], "NPCPlungerPrefab/Sprite@3,6", "NPCBomberBoyPrefab/Sprite@2,2",
+        Sees(s[2], "NPCBomberBoyPrefab/Sprite NPCBomberBoy_1@2,3"); // its jump shows one frame after the other
+        Sees(s[3], "NPCPlungerPrefab/Sprite@3,6", "NPCBomberBoyPrefab/Sprite@2,2",
             "MomoBomberBoyWave@2,4", "MomoBomberBoyWave r=270@3,3", "MomoBomberBoyWave r=90@1,3");
     }
 

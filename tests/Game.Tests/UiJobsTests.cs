@@ -158,6 +158,8 @@ public class UiJobsTests
         Assert.Contains(s.Skip(1).Take(8), x => x.Contains("sound FX RandomPoolSounds"));
         Assert.Contains("sound Music Music", s[9]);
         Assert.Contains("sound Music Music 1 loop", s[10]);
+        // back from a level whose ambience has faded the music out, the music plays again
+        Assert.Contains("sound Music Music 1 loop", HostRun.Play(Level2 + ";key L;wait 3;screen", Seed()));
         Assert.DoesNotContain("Ambient", s[10]);
     }
 
@@ -209,9 +211,13 @@ public class UiJobsTests
     [Fact]
     public void Job24_BoardSnapshotIsKeptHiddenAndPutBack()
     {
-        string[] s = Screens(HostRun.Play(Level2 + ";click SaveStateButton;screen;key RightArrow;wait 3;screen;click RestoreStateButton;wait 1;screen", Seed()));
+        string output = HostRun.Play(Level2 + ";click SaveStateButton;screen;key RightArrow;wait 3;screen;click RestoreStateButton;wait 1;screen;"
+            + "click RestoreStateButton;wait 1;screen", Seed());
+        string[] s = Screens(output);
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_1 r=180 (2,6)\n", s[0]);
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_2 r=180 (2,5)\n", s[1]);
         Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_1 r=180 (2,6)\n", s[2]);
+        Assert.Contains("sprite NPCBackStrokePrefab/Sprite NPCBackStroke_1 r=180 (2,6)\n", s[3]); // restored again
+        Assert.DoesNotContain("Exception", output);
     }
 }
