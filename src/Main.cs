@@ -93,7 +93,7 @@ public class Main : MonoBehaviourSingleton<Main>
         int numberOfLevelsInChapter = UserDataManager.GetNumberOfLevelsInChapter(chapterNb);
 
         // If we don't know how much levels are in this chapter, load it from file
-        if (UserDataManager.GetNumberOfLevelsInChapter(chapterNb) <= 0)
+        if (numberOfLevelsInChapter <= 0)
         {
             // The file Levels/<chapter>.txt under streaming assets holds the level count as text.
             string filepath = GameDataHelper.GetStreamingAssetFilepath("Levels", chapterNb + ".txt");

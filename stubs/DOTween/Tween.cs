@@ -61,8 +61,7 @@ namespace DG.Tweening
             foreach (Tween t in Running.ToArray())
             {
                 if (!t.active || t.target != target) continue;
-                if (complete && t.loops >= 0) t.Goto(t.Span, true);
-                t.active = false;
+                t.Kill(complete);
                 n++;
             }
             return n;

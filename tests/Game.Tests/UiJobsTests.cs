@@ -158,9 +158,9 @@ public class UiJobsTests
         Assert.Contains(s.Skip(1).Take(8), x => x.Contains("sound FX RandomPoolSounds"));
         Assert.Contains("sound Music Music", s[9]);
         Assert.Contains("sound Music Music 1 loop", s[10]);
+        Assert.DoesNotContain("Ambient", s[10]);
         // back from a level whose ambience has faded the music out, the music plays again
         Assert.Contains("sound Music Music 1 loop", HostRun.Play(Level2 + ";key L;wait 3;screen", Seed()));
-        Assert.DoesNotContain("Ambient", s[10]);
     }
 
     [Fact]
