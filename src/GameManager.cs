@@ -758,12 +758,12 @@ public class GameManager : MonoBehaviour
         foreach (IMoveableAIController moveableController in moveableControllers)
         {
             TileCoordinates forseenCoordinates = null;
-            DirectionEnum forceenDirection = DirectionEnum.None;
+            DirectionEnum forseenDirection = DirectionEnum.None;
 
-            bool forseeingSucceeded = moveableController.MoveableAIBehaviour.GetForseenCoordinatesAndDirection(currentMove, this, out forseenCoordinates, out forceenDirection);
+            bool forseeingSucceeded = moveableController.MoveableAIBehaviour.GetForseenCoordinatesAndDirection(currentMove, this, out forseenCoordinates, out forseenDirection);
             if (forseeingSucceeded)
             {
-                moveableController.UpdateForseenCoordinatesAndDirection(forseenCoordinates, forceenDirection);
+                moveableController.UpdateForseenCoordinatesAndDirection(forseenCoordinates, forseenDirection);
                 forseeingControllers.Add(moveableController);
             }
         }
@@ -1570,8 +1570,8 @@ public class GameManager : MonoBehaviour
             {
                 npcController.StartHighlight();
             }
-            List<WaterController> WaterCoords = GetCurrentPoolWatersOnTiles(_selectedMolusTargetableArea);
-            foreach (var waterController in WaterCoords)
+            List<WaterController> waterControllers = GetCurrentPoolWatersOnTiles(_selectedMolusTargetableArea);
+            foreach (var waterController in waterControllers)
             {
                 waterController.StartHighlight();
                 waterController.SetCollidersEnablement(true);
@@ -1587,8 +1587,8 @@ public class GameManager : MonoBehaviour
             {
                 npcController.StopHighlight();
             }
-            List<WaterController> WaterCoords = GetCurrentPoolWatersOnTiles(_selectedMolusTargetableArea);
-            foreach (var waterController in WaterCoords)
+            List<WaterController> waterControllers = GetCurrentPoolWatersOnTiles(_selectedMolusTargetableArea);
+            foreach (var waterController in waterControllers)
             {
                 waterController.StopHighlight();
                 waterController.SetCollidersEnablement(false);
