@@ -1729,9 +1729,7 @@ public class GameManager : MonoBehaviour
                             bool fulfil = true;
                             foreach (var poolObject in objective.PoolObjects)
                             {
-                                var retVal = DoesPoolObjectContainedIn(poolObject, _pickedUpPoolObjects);
-
-                                if (retVal == false)
+                                if (!DoesPoolObjectContainedIn(poolObject, _pickedUpPoolObjects))
                                 {
                                     fulfil = false;
                                     break;
@@ -2124,7 +2122,7 @@ public class GameManager : MonoBehaviour
 
     public void SaveState()
     {
-        _savedPoolLayerGO = GameObject.Instantiate(_gameView.PoolLayer) as GameObject;
+        _savedPoolLayerGO = GameObject.Instantiate(_gameView.PoolLayer);
         _savedPoolLayerGO.SetActive(false);
         _savedPoolLayerGO.name = "SAVED";
         _savedPoolLayerGO.SetLayer(ScriptableObjectsManager.Settings.HiddenLayerName);
@@ -2137,7 +2135,7 @@ public class GameManager : MonoBehaviour
             Transform parentTransform = _gameView.PoolLayer.transform.parent;
             GameObject.DestroyImmediate(_gameView.PoolLayer);
 
-            GameObject restoreGO = GameObject.Instantiate(_savedPoolLayerGO, parentTransform) as GameObject;
+            GameObject restoreGO = GameObject.Instantiate(_savedPoolLayerGO, parentTransform);
             restoreGO.name = "RESTORED";
             _gameView.PoolLayer = restoreGO;
             restoreGO.SetActive(true);
