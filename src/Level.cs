@@ -59,9 +59,7 @@ public class Level {
 	public Pool GetPool(int poolId) {
 		// Returns null when no pool has the id and throws if two pools share one, so pool ids must
 		// be unique.
-		Pool foundPool = Pools.SingleOrDefault(p => p.Id == poolId);
-
-		return foundPool;
+		return Pools.SingleOrDefault(p => p.Id == poolId);
 	}
 
 	///////////////////////////////////////////////////
