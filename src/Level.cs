@@ -101,13 +101,13 @@ public class Level {
 				{
 					toLog += "<b>Objective " + i + ": ";
 					toLog += o.Type.ToString() + "</b> ";
-					for (int o2 = 0; o2 < o.PoolObjects.Count; o2++)
+					for (int j = 0; j < o.PoolObjects.Count; j++)
 					{
-						PoolObject p = o.PoolObjects[o2];
+						PoolObject p = o.PoolObjects[j];
 						// Every pool object must have an Entity with a Prefab here, or reading its
 						// name fails.
 						toLog += "\"" + p.Entity.Prefab.name + "\"";
-						if (o2 < o.PoolObjects.Count - 1) toLog += " + ";
+						if (j < o.PoolObjects.Count - 1) toLog += " + ";
 					}
 					if (i < nbObjectives - 1) toLog += " / ";
 				}
