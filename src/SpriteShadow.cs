@@ -121,7 +121,7 @@ public class SpriteShadow : MonoBehaviour
         if (_shadow != null && _spriteRenderer != null)
         {
             // Compute offset vector
-            float angleRadians = (0.0174532924f * (angle + transform.rotation.eulerAngles.z));
+            float angleRadians = (Mathf.Deg2Rad * (angle + transform.rotation.eulerAngles.z));
 
             // Example: angle 45, no host rotation and offset 0.1 give angleRadians of about 0.785
             // and a local position of about (0.0707, 0.0707, 0).
