@@ -22,7 +22,7 @@ public class SpriteShadow : MonoBehaviour
     /// Renderer of the shadow child, not of the host; it stays null until Setup creates the shadow,
     /// which keeps UpdateShadow inert.
     /// </summary>
-    private SpriteRenderer _spriteRenderer = null;
+    private SpriteRenderer _shadowSpriteRenderer = null;
 
     // The shadow controller
     private ShadowController _shadowController = null;
@@ -64,7 +64,7 @@ public class SpriteShadow : MonoBehaviour
             _shadow.transform.localRotation = Quaternion.identity;
             _shadow.transform.localScale = Vector3.one;
 
-            _spriteRenderer = _shadow.GetComponent<SpriteRenderer>();
+            _shadowSpriteRenderer = _shadow.GetComponent<SpriteRenderer>();
 
             // Wind
             if (!forceDontUseWind && ScriptableObjectsManager.Settings != null && ScriptableObjectsManager.Settings.ShadowsHaveWindEffect)
@@ -118,7 +118,7 @@ public class SpriteShadow : MonoBehaviour
     /// </summary>
     public void UpdateShadow(float strength, float offset, float angle)
     {
-        if (_shadow != null && _spriteRenderer != null)
+        if (_shadow != null && _shadowSpriteRenderer != null)
         {
             // Compute offset vector
             float angleRadians = (Mathf.Deg2Rad * (angle + transform.rotation.eulerAngles.z));
@@ -131,7 +131,7 @@ public class SpriteShadow : MonoBehaviour
             float alpha = _gameObjectSpriteRenderer.GetAlpha() * strength;
 
             // Example: host alpha 0.8 and strength 0.5 give a pure black shadow with alpha 0.4.
-            _spriteRenderer.color = new Color(0, 0, 0, alpha);
+            _shadowSpriteRenderer.color = new Color(0, 0, 0, alpha);
         }
     }
 }
