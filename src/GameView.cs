@@ -329,7 +329,7 @@ public class GameView : MonoBehaviour
 
         if (ScriptableObjectsManager.PrefabLibrary.DrownParticleSystem != null)
         {
-            GameObject drownPartSys = GameObject.Instantiate(ScriptableObjectsManager.PrefabLibrary.DrownParticleSystem) as GameObject;
+            GameObject drownPartSys = GameObject.Instantiate(ScriptableObjectsManager.PrefabLibrary.DrownParticleSystem);
             drownPartSys.transform.SetParent(PoolLayer.transform, false);
             drownPartSys.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0, 360));
             drownPartSys.transform.position = pos;
@@ -337,7 +337,7 @@ public class GameView : MonoBehaviour
 
         if (ScriptableObjectsManager.PrefabLibrary.FightParticleSystem != null)
         {
-            GameObject fightPartSys = GameObject.Instantiate(ScriptableObjectsManager.PrefabLibrary.FightParticleSystem) as GameObject;
+            GameObject fightPartSys = GameObject.Instantiate(ScriptableObjectsManager.PrefabLibrary.FightParticleSystem);
             fightPartSys.transform.SetParent(PoolLayer.transform, false);
             fightPartSys.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.Range(0, 360));
             fightPartSys.transform.position = pos;
