@@ -733,7 +733,7 @@ public class TmxController : MonoBehaviourSingleton<TmxController>
 
 		//on calcule le centre de rotation
 		double rayImagePixel = Math.Sqrt((obj.Width * obj.Width + obj.Height * obj.Height) / 4);
-		double currentTileAngleImageRad = Mathf.Deg2Rad * obj.Rotation + Math.Atan((double)obj.Width / (double)obj.Height);
+		double currentTileAngleImageRad = Mathf.Deg2Rad * obj.Rotation + Math.Atan(obj.Width / obj.Height);
 		position = ConvertTMXPositionToIGPosition(obj.X + rayImagePixel * Math.Sin(currentTileAngleImageRad), obj.Y - rayImagePixel * Math.Cos(currentTileAngleImageRad));
 
 		//Sortie des variables
