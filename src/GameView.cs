@@ -237,8 +237,8 @@ public class GameView : MonoBehaviour
 
     public T SetupControlledItem<T, K>(K tiledItem) where T: GenericTiledItemController<K> where K : TiledItem
     {
-        GameObject gameObject = new GameObject();  //allow to create an overall empty gameobject, in case the item has multiple childs     
-        T tiledItemController = gameObject.AddComponent<T>();
+        GameObject itemGameObject = new GameObject();  //allow to create an overall empty gameobject, in case the item has multiple childs     
+        T tiledItemController = itemGameObject.AddComponent<T>();
         tiledItemController.InstanciateAndSetup(tiledItem, this);
         return tiledItemController;
     }
@@ -249,9 +249,9 @@ public class GameView : MonoBehaviour
         GameObject sprite = GameObject.Instantiate(prefab);
         sprite.name = prefab.name;
         sprite.transform.SetParent(GetLayerTransform(layer));
-        Sprite s = AssetBundlesManager.Get(ScriptableObjectsManager.Settings.AssetBundleName).LoadAsset<Sprite>(item.SpriteName);   //loading the sprite from the asset bundle depending on the entity               
+        Sprite itemSprite = AssetBundlesManager.Get(ScriptableObjectsManager.Settings.AssetBundleName).LoadAsset<Sprite>(item.SpriteName);   //loading the sprite from the asset bundle depending on the entity               
         SpriteRenderer sr = sprite.SafeGetComponent<SpriteRenderer>(false);
-        sr.sprite = s;
+        sr.sprite = itemSprite;
         sr.sortingOrder = item.SortingOrder;
         SpriteShadow spriteShadow = sprite.SafeGetComponent<SpriteShadow>(false);
         if (spriteShadow != null) spriteShadow.Setup(_shadowController);
