@@ -8,8 +8,8 @@ public class CampfireController : MonoBehaviour
     {
         if(UserDataManager.UserPreferences.AreEnvironementEffectsEnabled)
         {
-            var go1 = GameObject.FindGameObjectWithTag(ScriptableObjectsManager.Settings.GlobalControllersTag);
-            var soundManager = go1.SafeGetComponent<SoundManager>(true);
+            var globalControllers = GameObject.FindGameObjectWithTag(ScriptableObjectsManager.Settings.GlobalControllersTag);
+            var soundManager = globalControllers.SafeGetComponent<SoundManager>(true);
             if(null != soundManager)
             {
                 soundManager.PlayCampfireSound();
