@@ -42,24 +42,24 @@ public class LevelButtonController : MonoBehaviour
 
         if (isLocked == false)
         {
-            var sens = DataHelper.RandomSign;
+            var direction = DataHelper.RandomSign;
 
             var duration = Random.Range(0.02f, 0.03f);
-            Image.transform.DORotate(new Vector3(0, 0, angle + sens * 359.9f), duration, RotateMode.Fast).SetLoops(-1, LoopType.Incremental);
+            Image.transform.DORotate(new Vector3(0, 0, angle + direction * 359.9f), duration, RotateMode.Fast).SetLoops(-1, LoopType.Incremental);
         }
 
         ObjectivesPanel.gameObject.DestroyChildren();
 
         for (var i = 0; i < nbObjectives; i++)
         {
-            var f = Instantiate(ObjectiveFulfilIndicatorPrefab);
+            var indicator = Instantiate(ObjectiveFulfilIndicatorPrefab);
 
-            f.transform.SetParent(ObjectivesPanel);
+            indicator.transform.SetParent(ObjectivesPanel);
 
-            var ofic = f.SafeGetComponent<ObjectiveFulfilIndicatorController>(true);
-            if (ofic != null)
+            var indicatorController = indicator.SafeGetComponent<ObjectiveFulfilIndicatorController>(true);
+            if (indicatorController != null)
             {
-                ofic.Setup(objectivesFulfilment[i]);
+                indicatorController.Setup(objectivesFulfilment[i]);
             }
         }
 
