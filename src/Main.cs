@@ -153,9 +153,9 @@ public class Main : MonoBehaviourSingleton<Main>
     /// <summary>
     /// The parameter is the pause flag, so data is saved when the app goes into the background.
     /// </summary>
-    private void OnApplicationPause(bool focusStatus)
+    private void OnApplicationPause(bool pauseStatus)
     {
-        if (focusStatus)
+        if (pauseStatus)
         {
             UserDataManager.SaveUserData();
         }
