@@ -141,10 +141,10 @@ public class MoveableNPCBomberBoyBehaviour : MoveableNPCBehaviour
             case NPCBomberBoyStateEnum.WillBomb:
                 Vector3 bombDest = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(this.MoveableController.Item.Width, this.MoveableController.Item.Height, this.MoveableController.ForseenCoordinates, this.MoveableController.ForseenDirection);
                 Tween bombMoveTween = this.MoveableController.GlobalTransform.DOLocalMove(bombDest, this.MoveDuration).SetEase(Ease.InOutExpo);
-                MultipleSpritesController[] multipleSpritesControllers2 = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
-                for (int i = 0; i < multipleSpritesControllers2.Length; i++)
+                MultipleSpritesController[] bombSpritesControllers = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
+                for (int i = 0; i < bombSpritesControllers.Length; i++)
                 {
-                    multipleSpritesControllers2[i].GoToNextSprite(this.MoveDuration);
+                    bombSpritesControllers[i].GoToNextSprite(this.MoveDuration);
                 }
                 gameView.SoundManager.PlayBomberboySound();
                 Instantiate(ScriptableObjectsManager.PrefabLibrary.SplashParticleSystem, this.MoveableController.GlobalTransform, false);
@@ -154,20 +154,20 @@ public class MoveableNPCBomberBoyBehaviour : MoveableNPCBehaviour
                 break;
             //Bomber boy is getting out : we execute a deflate animation
             case NPCBomberBoyStateEnum.GettingOut:
-                MultipleSpritesController[] multipleSpritesControllers3 = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
-                for (int i = 0; i < multipleSpritesControllers3.Length; i++)
+                MultipleSpritesController[] getOutSpritesControllers = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
+                for (int i = 0; i < getOutSpritesControllers.Length; i++)
                 {
-                    multipleSpritesControllers3[i].PlaySequence(2, this.GetOutDuration);
+                    getOutSpritesControllers[i].PlaySequence(2, this.GetOutDuration);
                 }
 
                 Vector3 unreachableDestination = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(this.MoveableController.Item.Width, this.MoveableController.Item.Height, this.MoveableController.ForseenCoordinates, this.MoveableController.ForseenDirection);
-                Vector3 dest2 = Vector3.Lerp(GameDataHelper.GetPositionFromTiledItem(this.MoveableController.Item), unreachableDestination, 0.33f);
-                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(dest2, 0.2f * this.GetOutDuration).SetEase(Ease.OutQuad);
+                Vector3 getOutDest = Vector3.Lerp(GameDataHelper.GetPositionFromTiledItem(this.MoveableController.Item), unreachableDestination, 0.33f);
+                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(getOutDest, 0.2f * this.GetOutDuration).SetEase(Ease.OutQuad);
 
                 yield return moveTween.WaitForCompletion(); 
                 StartCoroutine(DoApplySortingOrderOffset(this.GetOutDuration * ScriptableObjectsManager.Settings.SortingOrderChangeTimingComparedToDuration));
-                dest2 = Vector3.Lerp(GameDataHelper.GetPositionFromTiledItem(this.MoveableController.Item), unreachableDestination, 0.8f);
-                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(dest2, 0.4f * this.GetOutDuration).SetDelay(0.4f * this.GetOutDuration);
+                getOutDest = Vector3.Lerp(GameDataHelper.GetPositionFromTiledItem(this.MoveableController.Item), unreachableDestination, 0.8f);
+                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(getOutDest, 0.4f * this.GetOutDuration).SetDelay(0.4f * this.GetOutDuration);
                 yield return moveTween.WaitForCompletion(); 
                 break;
             default:
@@ -177,10 +177,10 @@ public class MoveableNPCBomberBoyBehaviour : MoveableNPCBehaviour
                     StartCoroutine(waterShadesController.DoShadeEffect(this.MoveableController.ForseenDirection, 2f));
                 }
 
-                MultipleSpritesController[] multipleSpritesControllers4 = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
-                for (int i = 0; i < multipleSpritesControllers4.Length; i++)
+                MultipleSpritesController[] swimSpritesControllers = this.MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
+                for (int i = 0; i < swimSpritesControllers.Length; i++)
                 {
-                    multipleSpritesControllers4[i].GoToNextSprite(this.MoveDuration);
+                    swimSpritesControllers[i].GoToNextSprite(this.MoveDuration);
                 }
                 gameView.SoundManager.PlaySwimSound();
 
@@ -219,8 +219,8 @@ public class MoveableNPCBomberBoyBehaviour : MoveableNPCBehaviour
                     yield return rotationTween.WaitForCompletion();
                 }
 
-                Vector3 dest3 = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(this.MoveableController.Item.Width, this.MoveableController.Item.Height, this.MoveableController.ForseenCoordinates, this.MoveableController.ForseenDirection);
-                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(dest3, this.MoveDuration).SetEase(Ease.InOutExpo);
+                Vector3 swimDest = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(this.MoveableController.Item.Width, this.MoveableController.Item.Height, this.MoveableController.ForseenCoordinates, this.MoveableController.ForseenDirection);
+                moveTween = this.MoveableController.GlobalTransform.DOLocalMove(swimDest, this.MoveDuration).SetEase(Ease.InOutExpo);
                    
                 yield return moveTween.WaitForCompletion();
                 yield return scaleTween.WaitForCompletion();

@@ -125,10 +125,10 @@ public class MoveableNPCPlungerBehaviour : MoveableNPCBehaviour {
 
                 break;
             case PlungerStateEnum.GettingOut:
-                MultipleSpritesController[] multipleSpritesControllers1 = MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
+                MultipleSpritesController[] getOutSpritesControllers = MoveableController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
 
-                for (int i = 0; i < multipleSpritesControllers1.Length; i++) {
-                    multipleSpritesControllers1[i].PlaySequence(2, GetOutDuration);
+                for (int i = 0; i < getOutSpritesControllers.Length; i++) {
+                    getOutSpritesControllers[i].PlaySequence(2, GetOutDuration);
                 }
 
                 Vector3 unreachableDestination = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(MoveableController.Item.Width, MoveableController.Item.Height, MoveableController.ForseenCoordinates, MoveableController.ForseenDirection);
@@ -191,11 +191,11 @@ public class MoveableNPCPlungerBehaviour : MoveableNPCBehaviour {
                 dest = GameDataHelper.GetTiledItemPositionAtCoordAndDirection(MoveableController.Item.Width, MoveableController.Item.Height, MoveableController.ForseenCoordinates, MoveableController.ForseenDirection);
                 moveTween = MoveableController.GlobalTransform.DOLocalMove(dest, MoveDuration).SetEase(Ease.InOutExpo);
 
-                Vector3 offset1 = new Vector3(MoveableController.OffsetXRearrange, MoveableController.OffsetYRearrange, 0.0f);
-                Tween offsetTween1 = MoveableController.SpritesTransform.DOLocalMove(offset1, MoveDuration).SetEase(Ease.InOutExpo);
+                Vector3 swimOffset = new Vector3(MoveableController.OffsetXRearrange, MoveableController.OffsetYRearrange, 0.0f);
+                Tween swimOffsetTween = MoveableController.SpritesTransform.DOLocalMove(swimOffset, MoveDuration).SetEase(Ease.InOutExpo);
 
                 yield return moveTween.WaitForCompletion();
-                yield return offsetTween1.WaitForCompletion();
+                yield return swimOffsetTween.WaitForCompletion();
                 yield return scaleTween.WaitForCompletion();
 
                 break;
