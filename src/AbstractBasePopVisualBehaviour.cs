@@ -6,36 +6,36 @@ using DG.Tweening;
 [DisallowMultipleComponent]
 public abstract class AbstractBasePopVisualBehaviour : MonoBehaviour 
 {
-    private List<SpriteRendererAndInitialAlpha> _sraia = new List<SpriteRendererAndInitialAlpha>();
+    private List<SpriteRendererAndInitialAlpha> _renderersAndAlphas = new List<SpriteRendererAndInitialAlpha>();
 
     public virtual void Init()
     {
-        var sraLs = GetComponentsInChildren<SpriteRenderer>();
-        for (int i = 0; i < sraLs.Length; i++)
+        var spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
+        for (int i = 0; i < spriteRenderers.Length; i++)
         {
-            _sraia.Add(new SpriteRendererAndInitialAlpha(sraLs[i]));
-            sraLs[i].SetAlpha(0.0f);
+            _renderersAndAlphas.Add(new SpriteRendererAndInitialAlpha(spriteRenderers[i]));
+            spriteRenderers[i].SetAlpha(0.0f);
         }
     }
     
     public virtual void AnimateOnEnterPool()
     {
-        if (null != _sraia)
+        if (null != _renderersAndAlphas)
         {
-            foreach(SpriteRendererAndInitialAlpha sraia in _sraia)
+            foreach(SpriteRendererAndInitialAlpha rendererAndAlpha in _renderersAndAlphas)
             {
-                sraia.SpriteRenderer.DOFade(sraia.InitialAlpha, 1.0f).SetDelay(0.25f);
+                rendererAndAlpha.SpriteRenderer.DOFade(rendererAndAlpha.InitialAlpha, 1.0f).SetDelay(0.25f);
             }
         }
     }
     
     public virtual void AnimateOnExitPool()
     {
-        if(null != _sraia)
+        if(null != _renderersAndAlphas)
         {
-            foreach(SpriteRendererAndInitialAlpha sraia in _sraia)
+            foreach(SpriteRendererAndInitialAlpha rendererAndAlpha in _renderersAndAlphas)
             {
-                sraia.SpriteRenderer.DOFade(0.0f, 1.0f);
+                rendererAndAlpha.SpriteRenderer.DOFade(0.0f, 1.0f);
             }
         }
     }
