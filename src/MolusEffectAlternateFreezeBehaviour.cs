@@ -28,9 +28,9 @@ public class MolusEffectAlternateFreezeBehaviour : AbstractMolusEffectBaseBehavi
     {
         base.CloneFrom(effect);
         // The item's effect must be of this same type for the cast to give a usable source.
-        MolusEffectAlternateFreezeBehaviour targetEffect = effect as MolusEffectAlternateFreezeBehaviour;
+        MolusEffectAlternateFreezeBehaviour sourceEffect = effect as MolusEffectAlternateFreezeBehaviour;
 
-        MoveEveryXTurns = targetEffect.MoveEveryXTurns;
+        MoveEveryXTurns = sourceEffect.MoveEveryXTurns;
     }
 
     public override void Apply(bool receiverIsMoving, GameView gameView)
