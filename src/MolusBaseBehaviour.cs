@@ -291,7 +291,7 @@ public class MolusBaseBehaviour : MonoBehaviour {
     protected virtual IEnumerator DoWaitAnimationThrow(TileCoordinates sourceCoordinates, TileCoordinates targetCoordinates, bool isTileEmpty, GameView gameView)
     {
         //Instantiate a Molus at the given position but blank
-        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableDefaultTrail) as GameObject;
+        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableDefaultTrail);
         // The trail copies the item's sprite and starts at half size on the source tile.
         spriteGO.name = _poolObjectController.name + " trail";
         SpriteRenderer spriteRenderer = spriteGO.GetComponentInChildren<SpriteRenderer>();

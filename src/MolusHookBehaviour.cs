@@ -22,7 +22,7 @@ public class MolusHookBehaviour : MolusBaseBehaviour
     protected override IEnumerator DoWaitAnimationThrow(TileCoordinates sourceCoordinates, TileCoordinates targetCoordinates, bool isTileEmpty, GameView gameView)
     {
         //Instantiate a Molus at the given position but blank
-        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableSmallTrail) as GameObject;
+        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableSmallTrail);
         // Uses the small trail prefab but still puts the item's sprite on it.
         spriteGO.name = _poolObjectController.name + " trail";
         SpriteRenderer spriteRenderer = spriteGO.GetComponentInChildren<SpriteRenderer>();

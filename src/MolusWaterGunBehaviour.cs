@@ -21,7 +21,7 @@ public class MolusWaterGunBehaviour : MolusBaseBehaviour
     protected override IEnumerator DoWaitAnimationThrow(TileCoordinates sourceCoordinates, TileCoordinates targetCoordinates, bool isTileEmpty, GameView gameView)
     {
         //Instantiate a Molus at the given position but blank
-        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableSmallTrail) as GameObject;
+        GameObject spriteGO = Instantiate(ScriptableObjectsManager.PrefabLibrary.ThrowableSmallTrail);
         // No sprite is copied after this; only the name, scale and position are set on the
         // instance.
         spriteGO.name = _poolObjectController.name + " trail";
