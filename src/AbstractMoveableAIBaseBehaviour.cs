@@ -179,7 +179,7 @@ public abstract class AbstractMoveableAIBaseBehaviour : AbstractMoveableBaseBeha
                     if (BehaviourOnLines != PathFindingOnObstacleEnum.Force)
                     {
                         if (occupiedTilesWhenReachTarget.Any(t => forbiddenLineTiles.Contains(t))
-                            || gameManager.GetCurrentPoolItemsOnTilesFromModel(occupiedTilesWhenReachTarget, EntityTypeEnum.Line).GroupBy(a => a).Any(b => b.Count() > 1))
+                            || gameManager.GetCurrentPoolItemsOnTilesFromModel(occupiedTilesWhenReachTarget, EntityTypeEnum.Line).GroupBy(line => line).Any(group => group.Count() > 1))
                         {
                             if (BehaviourOnLines == PathFindingOnObstacleEnum.AttemptNewDirection)
                             {
