@@ -7,11 +7,11 @@ public class ObjectiveFulfilIndicatorController : MonoBehaviour
     public Sprite NotFulfiledSprite;
     public Sprite WontFulfilSprite;
 
-    public void Setup(ObjectiveResultEnum hasFulfil)
+    public void Setup(ObjectiveResultEnum result)
     {
         Image image = gameObject.SafeGetComponent<Image>();
-        image.sprite = hasFulfil == ObjectiveResultEnum.Fulfil ? FulfilSprite : NotFulfiledSprite;
-        image.enabled = hasFulfil != ObjectiveResultEnum.None;
+        image.sprite = result == ObjectiveResultEnum.Fulfil ? FulfilSprite : NotFulfiledSprite;
+        image.enabled = result != ObjectiveResultEnum.None;
     }
 
     public System.Collections.IEnumerator DoBlinkAnimation(bool isPositive)

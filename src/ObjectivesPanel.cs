@@ -87,14 +87,14 @@ public class ObjectivesPanel : MonoBehaviour
                 _soundManager.PlayObjectiveSound(soundDelay);
 
                 // OBJECTIVE STATE
-                ObjectiveResultEnum hasFulfil = UserDataManager.GetLevelResult(_chapterNb, _levelNb).ObjectivesFulfilment[i];
+                ObjectiveResultEnum result = UserDataManager.GetLevelResult(_chapterNb, _levelNb).ObjectivesFulfilment[i];
                 bool hasObjectiveResultChanged = _gameManager.HasObjectiveResultChanged(i);
                 if (hasObjectiveResultChanged)
                 {
                     UserDataManager.IncrementNbObjectivesFulfiled();
                 }
                 ObjectiveContainerPanel objectiveContainerPanel = objectiveContainerGO.GetComponent<ObjectiveContainerPanel>();
-                StartCoroutine(objectiveContainerPanel.Setup(objective, hasFulfil, hasObjectiveResultChanged));
+                StartCoroutine(objectiveContainerPanel.Setup(objective, result, hasObjectiveResultChanged));
 
                 // POSITION + ANIMATION
                 float delay = 0.3f + (i * 0.15f);
