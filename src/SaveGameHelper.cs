@@ -119,8 +119,7 @@ public static class SaveGameHelper
                 }
                 else if (format == SaveGameFormat.JSON)
                 {
-                    var dataAsJson = saveAsString;
-                    return JsonUtility.FromJson<T>(dataAsJson);
+                    return JsonUtility.FromJson<T>(saveAsString);
                 }
                 else
                 {
