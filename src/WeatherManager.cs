@@ -79,7 +79,7 @@ public class WeatherManager : MonoBehaviour {
             switch (UserDataManager.CurrentLevelEnvironment) {
                 case LevelEnvironmentEnum.River:
                     bool isWindEnabled = randomNumber < WindPercent;
-                    WindParticleSystem.SetEmissionEnablement(randomNumber < WindPercent);
+                    WindParticleSystem.SetEmissionEnablement(isWindEnabled);
                     if (isWindEnabled) {
                         if (_soundManager != null)
                             _soundManager.PlayWindSound();
