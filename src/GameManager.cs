@@ -956,8 +956,8 @@ public class GameManager : MonoBehaviour
             ClampScale(npc, npcsToRearrange.Count);
         }
 
-        var npcToRearrangeAheadAndBehind = npcsToRearrange.Select(e => new { Controller = e, PredicatedDirection = GetForseenOrDefaultDirection(e) });
-        var leadingDirectionInfos = npcToRearrangeAheadAndBehind.GroupBy(e => e.PredicatedDirection).Select(grp => new { Direction = grp.Key, Count = grp.Count() }).OrderByDescending(a => a.Count).First();
+        var npcToRearrangeAheadAndBehind = npcsToRearrange.Select(e => new { Controller = e, PredictedDirection = GetForseenOrDefaultDirection(e) });
+        var leadingDirectionInfos = npcToRearrangeAheadAndBehind.GroupBy(e => e.PredictedDirection).Select(grp => new { Direction = grp.Key, Count = grp.Count() }).OrderByDescending(a => a.Count).First();
 
         if (npcsToRearrange.Count == 3 && leadingDirectionInfos.Count == 1)
         {
@@ -965,20 +965,20 @@ public class GameManager : MonoBehaviour
                 .Select(f => new
                 {
                     Controller = f.Controller,
-                    PredicatedDirection = f.PredicatedDirection,
-                    IsHorizontal = GameDataHelper.IsHorizontal(f.PredicatedDirection),
+                    PredictedDirection = f.PredictedDirection,
+                    IsHorizontal = GameDataHelper.IsHorizontal(f.PredictedDirection),
                 });
             var leadingIsHorizontal = tilesPerLeadingDirection.GroupBy(e => e.IsHorizontal)
                 .Select(grp => new { LeadingType = grp.Key, Count = grp.Count() }).OrderBy(a => a.Count).First().LeadingType;
-            leadingDirection = tilesPerLeadingDirection.First(e => e.IsHorizontal == leadingIsHorizontal).PredicatedDirection;
+            leadingDirection = tilesPerLeadingDirection.First(e => e.IsHorizontal == leadingIsHorizontal).PredictedDirection;
         }
         else
         {
             leadingDirection = leadingDirectionInfos.Direction;
         }
 
-        List<NPCController> forwardGroup = npcToRearrangeAheadAndBehind.Where(e => e.PredicatedDirection == leadingDirection).Select(a => a.Controller).ToList();
-        List<NPCController> backwardGroup = npcToRearrangeAheadAndBehind.Where(e => e.PredicatedDirection != leadingDirection).Select(a => a.Controller).ToList();
+        List<NPCController> forwardGroup = npcToRearrangeAheadAndBehind.Where(e => e.PredictedDirection == leadingDirection).Select(a => a.Controller).ToList();
+        List<NPCController> backwardGroup = npcToRearrangeAheadAndBehind.Where(e => e.PredictedDirection != leadingDirection).Select(a => a.Controller).ToList();
 
         switch (forwardGroup.Count)
         {
