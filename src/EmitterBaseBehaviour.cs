@@ -92,8 +92,8 @@ public class EmitterBaseBehaviour : NPCBaseBehaviour {
         if (DepoppingImageIndex != -1) {
             MultipleSpritesController[] multipleSpritesControllers = NPCController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
             for (int i = 0; i < multipleSpritesControllers.Length; i++) {
-                // This ForceCurrentsprite allows the emitter to play the last sequence and keep it as it is for waterdraught or wait for nextCrashRestorePosition to restore it back to initial for wind tunnel
-                multipleSpritesControllers[i].ForceCurrentsprite(DepoppingImageIndex, 1.0f);
+                // This ForceCurrentSprite allows the emitter to play the last sequence and keep it as it is for waterdraught or wait for nextCrashRestorePosition to restore it back to initial for wind tunnel
+                multipleSpritesControllers[i].ForceCurrentSprite(DepoppingImageIndex, 1.0f);
             }
         }
         
@@ -118,7 +118,7 @@ public class EmitterBaseBehaviour : NPCBaseBehaviour {
         MultipleSpritesController[] multipleSpritesControllers = NPCController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
 
         for (int i = 0; i < multipleSpritesControllers.Length; i++) {
-            multipleSpritesControllers[i].ForceCurrentsprite(multipleSpritesControllers[i].Data.Length - 1, 1.0f);
+            multipleSpritesControllers[i].ForceCurrentSprite(multipleSpritesControllers[i].Data.Length - 1, 1.0f);
         }
 
         _emitterState = EmitterBaseStateEnum.Stopped;
@@ -128,7 +128,7 @@ public class EmitterBaseBehaviour : NPCBaseBehaviour {
         MultipleSpritesController[] multipleSpritesControllers = NPCController.SpritesTransform.GetComponentsInChildren<MultipleSpritesController>();
 
         for (int i = 0; i < multipleSpritesControllers.Length; i++) {
-            multipleSpritesControllers[i].ForceCurrentsprite(0, 1.0f);
+            multipleSpritesControllers[i].ForceCurrentSprite(0, 1.0f);
         }
 
         NPCController.UpdateSkipXTurns(_initialControllerSkipXTurns);

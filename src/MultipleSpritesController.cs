@@ -175,7 +175,7 @@ public class MultipleSpritesController : MonoBehaviour {
     /// </summary>
     /// <param name="index">Index.</param>
     /// <param name="delayMultiplicator">Delay multiplicator.</param>
-    public void ForceCurrentsprite(int index, float delayMultiplicator = 1f) {
+    public void ForceCurrentSprite(int index, float delayMultiplicator = 1f) {
         if (index < 0 || index >= Data.Length) {
             DebugHelper.LogWarning("ChangeCurrentIndex with a spriteIndex (" + index + ") < 0 || > Data.Length (" + Data.Length + ") ==> ignoring.");
             return;

@@ -18,7 +18,7 @@ public class ObjectiveContainerPanel : MonoBehaviour
     public IEnumerator Setup(Objective objective, ObjectiveResultEnum result, bool hasResultChanged)
     {
         var typeImageIndex = (int)objective.Type;
-        TypeImage.GetComponent<MultipleSpritesController>().ForceCurrentsprite(typeImageIndex);
+        TypeImage.GetComponent<MultipleSpritesController>().ForceCurrentSprite(typeImageIndex);
 
         var bundle = AssetBundlesManager.Get(ScriptableObjectsManager.Settings.AssetBundleName);
         var nbItems = objective.PoolObjects.Count;
@@ -44,7 +44,7 @@ public class ObjectiveContainerPanel : MonoBehaviour
         }
 
         var resultImageIndex = (int)result;
-        ResultImage.GetComponent<MultipleSpritesController>().ForceCurrentsprite(resultImageIndex);
+        ResultImage.GetComponent<MultipleSpritesController>().ForceCurrentSprite(resultImageIndex);
 
         var rt = this.gameObject.GetComponent<RectTransform>();
         rt.localScale = new Vector3(1.4f, 1.4f, 1.0f);

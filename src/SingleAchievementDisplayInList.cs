@@ -11,6 +11,6 @@ public class SingleAchievementDisplayInList : MonoBehaviour
         Text.text = text;
         Text.color = isCompleted ? Color.black : Color.gray;
         MultipleSpritesController multipleSpritesController = Image.GetComponent<MultipleSpritesController>();
-        multipleSpritesController.ForceCurrentsprite(isCompleted ? 1 : 0, 1f);
+        multipleSpritesController.ForceCurrentSprite(isCompleted ? 1 : 0, 1f);
     }
 }
